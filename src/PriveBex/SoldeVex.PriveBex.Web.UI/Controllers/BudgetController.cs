@@ -1,0 +1,57 @@
+using System;
+using System.Web;
+using System.Web.Mvc;
+using SoldeVex.PriveBex.Common;
+using System.Configuration;
+
+namespace SoldeVex.PriveBex.Web.UI.Controllers
+{
+    public class BudgetController : BaseAuthController
+    {
+        [HttpPost]
+        public JsonResult MPPHeadCount(FormCollection form)
+        {
+            JsonResult data = new JsonResult();
+            try
+            {
+                string token = this.SessionConfig.Token;
+                string url_Service = "Budget.asmx"; 
+                string serviceAction = "MPPHeadCount";
+                string parameters = "&now=" + form["now"].ToString()
+                                + "&ObjectClass=" + form["ObjectClass"].ToString()
+                                + "&ObjectID=" + form["ObjectID"].ToString()
+                                    + "&OutputType=JSON";
+                data = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + url_Service, serviceAction, parameters));
+            }
+            catch (Exception ex)
+            {
+
+            }
+
+            return data;
+        }
+
+        [HttpPost]
+        public JsonResult MPPVacant(FormCollection form)
+        {
+            JsonResult data = new JsonResult();
+            try
+            {
+                string token = this.SessionConfig.Token;
+                string url_Service = "Budget.asmx";
+                string serviceAction = "MPPVacant";
+                string parameters = "&now=" + form["now"].ToString()
+                                + "&ObjectClass=" + form["ObjectClass"].ToString()
+                                + "&ObjectID=" + form["ObjectID"].ToString()
+                                    + "&OutputType=JSON";
+                data = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + url_Service, serviceAction, parameters));
+            }
+            catch (Exception ex)
+            {
+
+            }
+
+            return data;
+        }
+    }
+}
