@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.Security;
-using SoldeVex.PriveBex.Business.ORM.Entity;
 using SoldeVex.PriveBex.Business.Util;
 using SoldeVex.PriveBex.Common;
 using SoldeVex.PriveBex.Core.Application.Message;

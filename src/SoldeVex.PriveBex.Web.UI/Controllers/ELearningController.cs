@@ -1,14 +1,10 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
-using SoldeVex.PriveBex.Business.Core.Contract;
 using SoldeVex.PriveBex.Common;
-using SoldeVex.PriveBex.Common.SearchTool.Code;
 using SoldeVex.PriveBex.Core.Application;
 using SoldeVex.PriveBex.Core.Application.Message;
-using SoldeVex.PriveBex.Core.Data;
 using SoldeVex.PriveBex.Web.BusinessComponent;
-using SoldeVex.PriveBex.Web.BusinessComponent.View;
 using SoldeVex.PriveBex.Web.Util;
 using SoldeVex.PriveBex.Data.Element;
 using SoldeVex.PriveBex.Core.ExportImportExcel;

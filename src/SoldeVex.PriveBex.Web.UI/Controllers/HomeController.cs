@@ -8,10 +8,8 @@ using System.Web.Mvc;
 using SoldeVex.PriveBex.Web.BusinessComponent;
 using SoldeVex.PriveBex.Core.Application;
 using SoldeVex.PriveBex.Common;
-using SoldeVex.PriveBex.Web.BusinessComponent.View;
 using SoldeVex.PriveBex.Core.Application.Message;
 using SoldeVex.PriveBex.Core.ExportImportExcel;
-using SoldeVex.PriveBex.Core.Trace;
 using SoldeVex.PriveBex.Web.Util;
 using System.Configuration;
 namespace SoldeVex.PriveBex.Web.UI.Controllers

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="SoldeVex.PriveBex.Web.UI.MvcApplication" Language="C#" %>

@@ -1,0 +1,7 @@
+namespace SoldeVex.PriveBex.Business.Util
+{
+    public static class LangData
+    {
+        public static string LangId { get; set; }
+    }
+}
