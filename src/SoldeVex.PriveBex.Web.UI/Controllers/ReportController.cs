@@ -36,19 +36,19 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             var reportid = (string.IsNullOrEmpty(form["ReportID"])) ? "" : form["ReportID"] as string;
           
-            var report_param_parent = (string.IsNullOrEmpty(form["report_param_parent"])) ? "" : form["ReportId"] as string;
+            var report_param_parent = (string.IsNullOrEmpty(form["report_param_parent"])) ? "" : form["report_param_parent"] as string;
             var selection_typeid = (string.IsNullOrEmpty(form["selection"])) ? "" : form["selection"] as string;
 
-            var criteria = "ReportID[=]" + reportid + "IsActive[=]1";
+            var criteria = "ReportID[=]" + reportid + ",IsActive[=]1";
 
             if (report_param_parent != "")
             {
-                criteria = criteria + "ReportParamParent" + report_param_parent;
+                criteria = criteria + ",ReportParamParent[=]" + report_param_parent;
             }
 
             if (selection_typeid != "")
             {
-                criteria = criteria + "SelectionType" + selection_typeid;
+                criteria = criteria + ",SelectionType[=]" + selection_typeid;
             }
 
             try
