@@ -10,7 +10,7 @@ mkdir -p .run
 dotnet build "$web" -nologo -v q
 bash scripts/db.sh
 bash scripts/soa.sh
-(cd "$web" && nohup fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:9000 < /dev/null > "$root/.run/fastcgi.log" 2>&1 & echo $! > "$root/.run/fastcgi.pid")
+(cd "$web" && nohup fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:9000 < /dev/null > "$root/.run/fastcgi.log" 2>&1 3>&- & echo $! > "$root/.run/fastcgi.pid")
 nginx -p "$root/" -c scripts/nginx.conf < /dev/null > .run/nginx-start.log 2>&1 || { cat .run/nginx-start.log; exit 1; }
 for i in $(seq 1 60); do
     curl -s -o /dev/null http://127.0.0.1:8080/Info && break

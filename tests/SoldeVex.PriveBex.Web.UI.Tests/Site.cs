@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -24,6 +26,19 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
         public Dictionary<string, Tuple<string, byte[]>> Files = new Dictionary<string, Tuple<string, byte[]>>();
         public string RawUrl = "/";
         public string RedirectedTo;
+
+        static Site()
+        {
+            // Mono's System.Web, once started (HttpRuntime), reads ConfigurationManager from the web application's
+            // Web.config, and there is no web application here: start it, then give ConfigurationManager back this App.config.
+            RuntimeHelpers.RunClassConstructor(typeof(HttpRuntime).TypeHandle);
+            var change = typeof(ConfigurationManager).GetMethod("ChangeConfigurationSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            var client = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem");
+            if (change != null && client != null)
+            {
+                change.Invoke(null, new[] { Activator.CreateInstance(client, true) });
+            }
+        }
 
         public T Controller<T>() where T : Controller, new()
         {

@@ -11,7 +11,7 @@ namespace SoldeVex.PriveBex.Data.Access
         /// Deletes the rows of a table that meet all the conditions.
         /// </summary>
         /// <param name="tableName">the table name, used as given</param>
-        /// <param name="where">the conditions, joined with AND; at least one is required</param>
+        /// <param name="where">the conditions, joined with AND</param>
         /// <returns>the number of rows deleted</returns>
         int DeleteData(string tableName, List<WhereClause> where);
     }

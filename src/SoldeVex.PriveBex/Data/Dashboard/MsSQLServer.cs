@@ -3,363 +3,123 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.Common;
-using System.Globalization;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace SoldeVex.PriveBex.Data.Dashboard
 {
     /// <summary>
-    /// Data of the dashboard, read and written on the connection string "PriveBex"
-    /// (any ADO.NET provider; the SQL keeps to information_schema and standard SQL).
+    /// Data of the dashboard on the connection string "PriveBex" (any ADO.NET provider; the SQL keeps to information_schema and standard SQL).
     /// </summary>
     public static class MsSQLServer
     {
-        private const string ConnectionStringName = "PriveBex";
-
-        private static readonly Regex WhereConditionPattern =
-            new Regex(@"^\s*(?<field>[^<>=]+?)\s*(?<op><>|>=|<=|=|>|<)\s*(?<value>.*?)\s*$", RegexOptions.Singleline);
-
-        private static readonly Regex SortFieldPattern =
-            new Regex(@"^\s*(?<field>.+?)(\s+(?<direction>asc|desc))?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex WhereCondition = new Regex(@"^\s*(?<field>[^<>=]+?)\s*(?<op><>|>=|<=|=|>|<)\s*'?(?<value>.*?)'?\s*$");
 
         /// <summary>
-        /// Lists the tables of the public schema whose name is like the pattern (case-insensitive).
+        /// The tables whose name is like the pattern ('%' for any text), in a column TableName.
         /// </summary>
-        /// <param name="pattern">a LIKE pattern ('%' for any text)</param>
-        /// <returns>a table with one column, TableName</returns>
         public static DataTable RetrieveListOfTable(string pattern)
         {
-            DbProviderFactory factory;
-            using (var connection = OpenConnection(out factory))
-            using (var command = connection.CreateCommand())
-            {
-                command.CommandText =
-                    "SELECT table_name AS \"TableName\" FROM information_schema.tables " +
-                    "WHERE table_schema = 'public' AND LOWER(table_name) LIKE LOWER(@Pattern) " +
-                    "ORDER BY table_name";
-                AddParameter(command, "Pattern", string.IsNullOrEmpty(pattern) ? "%" : pattern);
-
-                return Fill(factory, command);
-            }
+            return Query("SELECT table_name AS \"TableName\" FROM information_schema.tables WHERE table_schema = 'public' AND LOWER(table_name) LIKE LOWER(@Pattern) ORDER BY table_name",
+                "Pattern", pattern);
         }
 
         /// <summary>
-        /// Runs a named query of <see cref="QuerySQLServer"/>, or selects from a table.
+        /// Runs a query of QuerySQLServer, or, when query is empty, selects the fields of the table (all when none)
+        /// with the where conditions ("Field&lt;op&gt;value", op one of = &lt;&gt; &gt;= &lt;= &gt; &lt;) and the sort fields ("Field [asc|desc]").
         /// </summary>
-        /// <param name="query">a query of QuerySQLServer (bound with @LangId, @TableName, @DatasetName), or empty to select from tableName</param>
-        /// <param name="langId">the session language</param>
-        /// <param name="tableName">the table</param>
-        /// <param name="datasetName">the dataset of the dashboard</param>
-        /// <param name="fields">the columns to select, all when null or empty</param>
-        /// <param name="sortFields">the columns to sort on, each optionally followed by " asc" or " desc"</param>
-        /// <param name="whereConditions">conditions joined with AND, each "Field&lt;op&gt;value" with op one of =, &lt;&gt;, &gt;=, &lt;=, &gt;, &lt;</param>
-        /// <returns>the rows</returns>
         public static DataTable RetrieveDatabaseData(string query, string langId, string tableName, string datasetName, string[] fields, string[] sortFields, string[] whereConditions)
         {
-            DbProviderFactory factory;
-            using (var connection = OpenConnection(out factory))
-            using (var command = connection.CreateCommand())
+            if (!string.IsNullOrEmpty(query))
             {
-                if (!string.IsNullOrEmpty(query))
-                {
-                    command.CommandText = query;
-                    if (UsesParameter(query, "LangId"))
-                    {
-                        AddParameter(command, "LangId", langId);
-                    }
-                    if (UsesParameter(query, "TableName"))
-                    {
-                        AddParameter(command, "TableName", tableName);
-                    }
-                    if (UsesParameter(query, "DatasetName"))
-                    {
-                        AddParameter(command, "DatasetName", datasetName);
-                    }
-
-                    return Fill(factory, command);
-                }
-
-                string table;
-                var columns = GetColumns(connection, tableName, out table);
-
-                var sql = new StringBuilder("SELECT ");
-                var selected = (fields ?? new string[0]).Where(f => !string.IsNullOrWhiteSpace(f) && f.Trim() != "*").ToList();
-                if (selected.Count == 0)
-                {
-                    sql.Append('*');
-                }
-                else
-                {
-                    sql.Append(string.Join(", ", selected.Select(f => QuoteIdentifier(ResolveColumn(columns, f.Trim(), table)))));
-                }
-
-                sql.Append(" FROM ").Append(QuoteIdentifier(table));
-
-                var conditions = new List<string>();
-                foreach (var condition in (whereConditions ?? new string[0]).Where(c => !string.IsNullOrWhiteSpace(c)))
-                {
-                    var match = WhereConditionPattern.Match(condition);
-                    if (!match.Success)
-                    {
-                        throw new ArgumentException("Invalid where condition: " + condition, "whereConditions");
-                    }
-
-                    var column = ResolveColumn(columns, match.Groups["field"].Value, table);
-                    var parameterName = "w" + conditions.Count;
-                    conditions.Add(QuoteIdentifier(column) + " " + match.Groups["op"].Value + " @" + parameterName);
-                    AddParameter(command, parameterName, ConvertValue(Unquote(match.Groups["value"].Value), columns[column], condition));
-                }
-
-                if (conditions.Count > 0)
-                {
-                    sql.Append(" WHERE ").Append(string.Join(" AND ", conditions));
-                }
-
-                var sorts = new List<string>();
-                foreach (var sortField in (sortFields ?? new string[0]).Where(s => !string.IsNullOrWhiteSpace(s)))
-                {
-                    var match = SortFieldPattern.Match(sortField);
-                    var column = ResolveColumn(columns, match.Groups["field"].Value, table);
-                    var direction = match.Groups["direction"].Success ? " " + match.Groups["direction"].Value.ToUpperInvariant() : "";
-                    sorts.Add(QuoteIdentifier(column) + direction);
-                }
-
-                if (sorts.Count > 0)
-                {
-                    sql.Append(" ORDER BY ").Append(string.Join(", ", sorts));
-                }
-
-                command.CommandText = sql.ToString();
-                return Fill(factory, command);
+                return Query(query, "LangId", langId, "TableName", tableName, "DatasetName", datasetName);
             }
+            Dictionary<string, string> columns = Query("SELECT column_name, data_type FROM information_schema.columns WHERE table_schema = 'public' AND table_name = @TableName", "TableName", tableName)
+                .Rows.Cast<DataRow>().ToDictionary(r => r[0].ToString(), r => r[1].ToString());
+            List<object> parameters = new List<object>();
+            string sql = "SELECT " + (fields == null || fields.Length == 0 ? "*" : string.Join(", ", fields.Select(Quote))) + " FROM " + Quote(tableName);
+            List<string> conditions = new List<string>();
+            foreach (string condition in whereConditions ?? new string[0])
+            {
+                Match match = WhereCondition.Match(condition);
+                string field = match.Groups["field"].Value;
+                conditions.Add(Quote(field) + " " + match.Groups["op"].Value + " CAST(@w" + conditions.Count + " AS " + columns[field] + ")");
+                parameters.Add("w" + parameters.Count / 2);
+                parameters.Add(match.Groups["value"].Value);
+            }
+            if (conditions.Count > 0)
+            {
+                sql += " WHERE " + string.Join(" AND ", conditions);
+            }
+            if (sortFields != null && sortFields.Length > 0)
+            {
+                sql += " ORDER BY " + string.Join(", ", sortFields.Select(s => s.Trim().Split(' ')).Select(s => Quote(s[0]) + (s.Length > 1 && s.Last().ToLower() == "desc" ? " DESC" : "")));
+            }
+            return Query(sql, parameters.ToArray());
         }
 
         /// <summary>
-        /// Stores a variant of a dashboard page: updates the row of variantName and pageName, or adds it.
+        /// Stores a variant of a dashboard page: updates the row of that variant and page, or adds it.
         /// </summary>
-        /// <returns>the number of rows stored</returns>
         public static int SaveVariantData(string variantName, string pageName, string variantVersion, string variantGroup, string data)
         {
-            if (string.IsNullOrEmpty(variantName))
+            object[] parameters = { "Name", variantName, "Page", pageName, "Version", variantVersion, "Group", variantGroup, "Data", data };
+            int rows = Execute("UPDATE svariant SET variant_version = @Version, variant_group = @Group, data = @Data WHERE variant_name = @Name AND page_name = @Page", parameters);
+            if (rows == 0)
             {
-                throw new ArgumentException("The variant name is required.", "variantName");
+                rows = Execute("INSERT INTO svariant (variant_name, variant_version, variant_group, page_name, data) VALUES (@Name, @Version, @Group, @Page, @Data)", parameters);
             }
-
-            if (string.IsNullOrEmpty(pageName))
-            {
-                throw new ArgumentException("The page name is required.", "pageName");
-            }
-
-            DbProviderFactory factory;
-            using (var connection = OpenConnection(out factory))
-            using (var transaction = connection.BeginTransaction())
-            {
-                int rows;
-                using (var command = connection.CreateCommand())
-                {
-                    command.Transaction = transaction;
-                    command.CommandText =
-                        "UPDATE svariant SET variant_version = @Version, variant_group = @Group, data = @Data " +
-                        "WHERE variant_name = @Name AND page_name = @Page";
-                    AddVariantParameters(command, variantName, pageName, variantVersion, variantGroup, data);
-                    rows = command.ExecuteNonQuery();
-                }
-
-                if (rows == 0)
-                {
-                    using (var command = connection.CreateCommand())
-                    {
-                        command.Transaction = transaction;
-                        command.CommandText =
-                            "INSERT INTO svariant (variant_name, variant_version, variant_group, page_name, data) " +
-                            "VALUES (@Name, @Version, @Group, @Page, @Data)";
-                        AddVariantParameters(command, variantName, pageName, variantVersion, variantGroup, data);
-                        rows = command.ExecuteNonQuery();
-                    }
-                }
-
-                transaction.Commit();
-                return rows;
-            }
+            return rows;
         }
 
-        private static DbConnection OpenConnection(out DbProviderFactory factory)
+        private static string Quote(string name)
         {
-            var settings = ConfigurationManager.ConnectionStrings[ConnectionStringName];
-            if (settings == null)
-            {
-                throw new InvalidOperationException("The connection string '" + ConnectionStringName + "' is not configured.");
-            }
-
-            factory = DbProviderFactories.GetFactory(settings.ProviderName);
-            var connection = factory.CreateConnection();
-            try
-            {
-                connection.ConnectionString = settings.ConnectionString;
-                connection.Open();
-                return connection;
-            }
-            catch
-            {
-                connection.Dispose();
-                throw;
-            }
+            return "\"" + name.Trim().Replace("\"", "\"\"") + "\"";
         }
 
-        private static DataTable Fill(DbProviderFactory factory, DbCommand command)
+        private static DataTable Query(string sql, params object[] namesAndValues)
         {
-            var table = new DataTable();
-            using (var adapter = factory.CreateDataAdapter())
+            DataTable table = new DataTable();
+            using (DbCommand command = Command(sql, namesAndValues))
+            using (command.Connection)
+            using (DbDataReader reader = command.ExecuteReader())
             {
-                adapter.SelectCommand = command;
-                adapter.Fill(table);
+                table.Load(reader);
             }
-
             return table;
         }
 
-        private static void AddParameter(DbCommand command, string name, object value)
+        private static int Execute(string sql, params object[] namesAndValues)
         {
-            var parameter = command.CreateParameter();
-            parameter.ParameterName = name;
-            parameter.Value = value ?? DBNull.Value;
-            command.Parameters.Add(parameter);
-        }
-
-        private static void AddVariantParameters(DbCommand command, string variantName, string pageName, string variantVersion, string variantGroup, string data)
-        {
-            AddParameter(command, "Name", variantName);
-            AddParameter(command, "Page", pageName);
-            AddParameter(command, "Version", variantVersion);
-            AddParameter(command, "Group", variantGroup);
-            AddParameter(command, "Data", data);
-        }
-
-        private static bool UsesParameter(string query, string name)
-        {
-            return Regex.IsMatch(query, "@" + name + @"\b", RegexOptions.IgnoreCase);
-        }
-
-        private static string QuoteIdentifier(string name)
-        {
-            return "\"" + name.Replace("\"", "\"\"") + "\"";
+            using (DbCommand command = Command(sql, namesAndValues))
+            using (command.Connection)
+            {
+                return command.ExecuteNonQuery();
+            }
         }
 
         /// <summary>
-        /// The columns (name and data type) of a table of the public schema; the table is looked up
-        /// by exact name first, then without regard to case.
+        /// A command on an open connection, with the named values the SQL uses as parameters.
         /// </summary>
-        private static Dictionary<string, string> GetColumns(DbConnection connection, string tableName, out string table)
+        private static DbCommand Command(string sql, object[] namesAndValues)
         {
-            if (string.IsNullOrWhiteSpace(tableName))
+            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings["PriveBex"];
+            DbConnection connection = DbProviderFactories.GetFactory(settings.ProviderName).CreateConnection();
+            connection.ConnectionString = settings.ConnectionString;
+            connection.Open();
+            DbCommand command = connection.CreateCommand();
+            command.CommandText = sql;
+            for (int i = 0; i < namesAndValues.Length; i += 2)
             {
-                throw new ArgumentException("The table name is required.", "tableName");
-            }
-
-            var rows = new List<string[]>();
-            using (var command = connection.CreateCommand())
-            {
-                command.CommandText =
-                    "SELECT table_name, column_name, data_type FROM information_schema.columns " +
-                    "WHERE table_schema = 'public' AND LOWER(table_name) = LOWER(@TableName) " +
-                    "ORDER BY table_name, ordinal_position";
-                AddParameter(command, "TableName", tableName.Trim());
-
-                using (var reader = command.ExecuteReader())
+                if (Regex.IsMatch(sql, "@" + namesAndValues[i] + @"\b"))
                 {
-                    while (reader.Read())
-                    {
-                        rows.Add(new[] { reader.GetString(0), reader.GetString(1), reader.GetString(2) });
-                    }
+                    DbParameter parameter = command.CreateParameter();
+                    parameter.ParameterName = (string)namesAndValues[i];
+                    parameter.Value = namesAndValues[i + 1] ?? DBNull.Value;
+                    command.Parameters.Add(parameter);
                 }
             }
-
-            var tables = rows.Select(r => r[0]).Distinct().ToList();
-            var found = tables.Contains(tableName.Trim()) ? tableName.Trim() : (tables.Count == 1 ? tables[0] : null);
-            if (found == null)
-            {
-                throw new ArgumentException("Unknown table: " + tableName, "tableName");
-            }
-
-            var columns = new Dictionary<string, string>();
-            foreach (var row in rows.Where(r => r[0] == found))
-            {
-                columns[row[1]] = row[2];
-            }
-
-            table = found;
-
-            return columns;
-        }
-
-        private static string ResolveColumn(Dictionary<string, string> columns, string name, string table)
-        {
-            name = name.Trim();
-            if (columns.ContainsKey(name))
-            {
-                return name;
-            }
-
-            var matches = columns.Keys.Where(c => string.Equals(c, name, StringComparison.OrdinalIgnoreCase)).ToList();
-            if (matches.Count == 1)
-            {
-                return matches[0];
-            }
-
-            throw new ArgumentException("Unknown column '" + name + "' of table " + table);
-        }
-
-        private static string Unquote(string value)
-        {
-            if (value.Length >= 2 && value[0] == '\'' && value[value.Length - 1] == '\'')
-            {
-                return value.Substring(1, value.Length - 2).Replace("''", "'");
-            }
-
-            return value;
-        }
-
-        /// <summary>
-        /// The value of a where condition as the .NET type of its column, so that it compares as that type.
-        /// </summary>
-        private static object ConvertValue(string value, string dataType, string condition)
-        {
-            try
-            {
-                switch (dataType.ToLowerInvariant())
-                {
-                    case "smallint":
-                    case "integer":
-                    case "bigint":
-                        return long.Parse(value, NumberStyles.Integer, CultureInfo.InvariantCulture);
-
-                    case "numeric":
-                    case "decimal":
-                    case "real":
-                    case "double precision":
-                        return decimal.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
-
-                    case "boolean":
-                        return value == "1" || (value != "0" && bool.Parse(value));
-
-                    case "date":
-                    case "timestamp without time zone":
-                    case "timestamp with time zone":
-                        return DateTime.Parse(value, CultureInfo.InvariantCulture);
-                }
-            }
-            catch (FormatException)
-            {
-                throw new ArgumentException("Invalid value in where condition: " + condition, "whereConditions");
-            }
-            catch (OverflowException)
-            {
-                throw new ArgumentException("Invalid value in where condition: " + condition, "whereConditions");
-            }
-
-            return value;
+            return command;
         }
     }
 }

@@ -1,0 +1,163 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web.Mvc;
+using System.Web.Script.Serialization;
+using SoldeVex.PriveBex.Core.Application.Message;
+using SoldeVex.PriveBex.Web.UI.Controllers;
+using Xunit;
+
+namespace SoldeVex.PriveBex.Web.UI.Tests
+{
+    /// <summary>
+    /// The JSON the browser gets from a JsonResult (written by JavaScriptSerializer) or from a JSON string, read back.
+    /// </summary>
+    internal static class Seen
+    {
+        private static readonly JavaScriptSerializer Serializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
+
+        public static dynamic Json(object result)
+        {
+            return Serializer.DeserializeObject(result as string ?? Serializer.Serialize(((JsonResult)result).Data));
+        }
+
+        public static string Text(object result)
+        {
+            return Json(result)["message"]["text"];
+        }
+
+        public static List<Dictionary<string, object>> Rows(object result)
+        {
+            return ((IEnumerable)Json(result)["data"]).Cast<Dictionary<string, object>>().ToList();
+        }
+    }
+
+    public class ModuleTests
+    {
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString("N");
+        }
+
+        [Fact]
+        public void TravelIsSavedDeletedAndItsCostTotalled()
+        {
+            var id = NewId();
+            var devt = new Site().Controller<DevtController>();
+
+            var saved = devt.SaveTravelMaintenance(new FormCollection { { "header", "[{\"TravelID\":\"" + id + "\",\"Destination\":\"Jakarta\"}]" }, { "cost", "[{\"TravelID\":\"" + id + "\",\"Amount\":\"150\"}]" } });
+            var deleted = devt.DeleteTravelMaintenance(new FormCollection { { "header", "[{\"TravelID\":\"" + id + "\"}]" } });
+            var cost = new Site().Controller<TravelController>().GetCalculatedCostTravel(new FormCollection { { "CostData", "[{\"Amount\":150,\"Qty\":2},{\"Amount\":40}]" } });
+
+            Assert.Equal("2 row(s) saved in Travel", Seen.Text(saved));
+            Assert.Equal(new[] { "header", "cost" }, Seen.Rows(saved).Select(r => r["_part"]));
+            Assert.Equal("2 row(s) deleted from Travel", Seen.Text(deleted));
+            Assert.Equal(340, Seen.Json(cost)["data"]["TotalCost"]);
+        }
+
+        [Fact]
+        public void LoanIsSavedWithItsPaymentsAndDeleted()
+        {
+            var id = NewId();
+            var devt = new Site().Controller<DevtController>();
+
+            var saved = devt.SaveLoanMaintenance(new FormCollection { { "header", "[{\"LoanID\":\"" + id + "\",\"EmployeeID\":\"E7\"}]" }, { "payment", "[{\"LoanID\":\"" + id + "\",\"Amount\":\"500\"}]" }, { "action", "0" } });
+            var deleted = devt.DeleteLoanMaintenance(new FormCollection { { "header", "[{\"LoanID\":\"" + id + "\"}]" } });
+
+            Assert.Equal("2 row(s) saved in Loan", Seen.Text(saved));
+            Assert.Equal("2 row(s) deleted from Loan", Seen.Text(deleted));
+            Assert.Equal(new[] { "header", "payment" }, Seen.Rows(deleted).Select(r => r["_part"]));
+        }
+
+        [Fact]
+        public void MedicalClaimIsSavedCalculatedAndDeleted()
+        {
+            var id = NewId();
+            var devt = new Site().Controller<DevtController>();
+
+            var saved = devt.SaveClaimMedical(new FormCollection { { "header", "[{\"ClaimID\":\"" + id + "\"}]" }, { "detail", "[{\"ClaimID\":\"" + id + "\",\"Amount\":\"75\"}]" }, { "action", "0" } });
+            var claim = new Site().Controller<MedicalController>().CalculateClaim(new FormCollection { { "param", "[{\"Amount\":75,\"Qty\":2},{\"Amount\":30}]" }, { "EmployeeID", "E9" }, { "TreatmentType", "OUT" }, { "FamilyCategory", "SELF" }, { "StartDate", "20240101" }, { "EndDate", "20241231" } });
+            var deleted = devt.DeleteClaim(new FormCollection { { "header", "[{\"ClaimID\":\"" + id + "\"}]" } });
+
+            Assert.Equal("2 row(s) saved in Claim", Seen.Text(saved));
+            Assert.Equal("E9", Seen.Json(claim)["data"]["EmployeeID"]);
+            Assert.Equal(180, Seen.Json(claim)["data"]["TotalClaim"]);
+            Assert.Equal("2 row(s) deleted from Claim", Seen.Text(deleted));
+        }
+
+        [Fact]
+        public void PersonalCalendarShowsTheWorkDaysOfEachMonthAndTheScheduleCalendarIsGeneratedAndLoaded()
+        {
+            var schedule = NewId();
+            var site = new Site();
+            site.QueryString.Add("EmployeeID", "E5");
+            site.QueryString.Add("Year", "2024");
+            var devt = site.Controller<DevtController>();
+
+            var view = (ViewResult)site.Controller<TMController>().ViewCalendarPersonal();
+            devt.GenerateWSCalender(new FormCollection { { "WorkSchedule", schedule }, { "Country", "ID" }, { "StartDate", "20240101" }, { "EndDate", "20240107" } });
+            var loaded = devt.LoadWSCalender(new FormCollection { { "WorkSchedule", schedule }, { "Country", "ID" } });
+
+            Assert.Equal("~/Views/TM/ViewCalender.aspx", view.ViewName);
+            var months = ((IEnumerable)((SolreraResult)view.ViewData["calData"]).data).Cast<Dictionary<string, object>>().ToList();
+            Assert.Equal(12, months.Count);
+            Assert.Equal(262, months.Sum(m => (int)m["WorkDays"]));
+            Assert.Equal(new[] { "20240101", "20240102", "20240103", "20240104", "20240105" }, Seen.Rows(loaded).Select(r => r["Date"]));
+        }
+
+        [Fact]
+        public void PayrollControlIsCreatedThenFound()
+        {
+            var area = NewId();
+            var py = new Site().Controller<PYController>();
+
+            py.CreatePayrollControl(new FormCollection { { "param", "{\"PayrollArea\":\"" + area + "\",\"Period\":\"202401\"}" } });
+            var found = py.GetPayrollControl(new FormCollection { { "param", "{\"PayrollArea\":\"" + area + "\"}" } });
+
+            Assert.Equal("202401", Seen.Rows(found).Single()["Period"]);
+        }
+
+        [Fact]
+        public void TalentCalculationSendsTheEmployeeJobAndMenu()
+        {
+            var emp = NewId();
+
+            var answer = new Site().Controller<TalentController>().TalentCalculation(new FormCollection { { "EmpID", emp }, { "Job", "J10" }, { "MenuId", "TAL01" } });
+
+            Assert.Equal("Echo of 3 field(s)", Seen.Text(answer));
+            Assert.Equal(new Dictionary<string, object> { { "EmpID", emp }, { "Job", "J10" }, { "MenuId", "TAL01" } }, Seen.Rows(answer).Single());
+        }
+
+        [Fact]
+        public void PerformanceTableRefSendsTheAppraisalTypeAndEmployee()
+        {
+            var emp = NewId();
+
+            var answer = new Site().Controller<PerformanceController>().getListTableRef(new FormCollection { { "AppType", "ANNUAL" }, { "EmpID", emp } });
+
+            Assert.Equal(new Dictionary<string, object> { { "_appraisal_type", "ANNUAL" }, { "_empid", emp } }, Seen.Rows(answer).Single());
+        }
+
+        [Fact]
+        public void BudgetHeadCountSendsTheObjectAndDate()
+        {
+            var answer = new Site().Controller<BudgetController>().MPPHeadCount(new FormCollection { { "now", "20240301" }, { "ObjectClass", "O" }, { "ObjectID", "10000002" } });
+
+            Assert.Equal(new Dictionary<string, object> { { "now", "20240301" }, { "ObjectClass", "O" }, { "ObjectID", "10000002" } }, Seen.Rows(answer).Single());
+        }
+
+        [Fact]
+        public void ELearningKeepsTheMaterialAndExamForTheirViews()
+        {
+            var site = new Site();
+            var learning = site.Controller<ELearningController>();
+            var course = NewId();
+
+            learning.SetParamELearningMateri(new FormCollection { { "FileType", "pdf" }, { "FileData", "intro.pdf" } });
+            learning.SetParamELearningExam(new FormCollection { { "Course", course }, { "ObjectID", "E1" } });
+
+            Assert.Equal(new[] { "pdf", "intro.pdf", course, "E1" }, new[] { "FileType", "FileData", "Course", "Objectid" }.Select(k => site.Session[k]));
+        }
+    }
+}
