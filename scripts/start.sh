@@ -13,7 +13,7 @@ bash scripts/soa.sh
 (cd "$web" && nohup fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:9000 < /dev/null > "$root/.run/fastcgi.log" 2>&1 3>&- & echo $! > "$root/.run/fastcgi.pid")
 nginx -p "$root/" -c scripts/nginx.conf < /dev/null > .run/nginx-start.log 2>&1 || { cat .run/nginx-start.log; exit 1; }
 for i in $(seq 1 60); do
-    curl -s -o /dev/null http://127.0.0.1:8080/Info && break
+    curl -sf -o /dev/null http://127.0.0.1:8080/Info && break
     sleep 1
 done
 echo "PriveBex answers on http://127.0.0.1:8080/"

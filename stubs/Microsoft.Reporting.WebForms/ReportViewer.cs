@@ -14,8 +14,6 @@ namespace Microsoft.Reporting.WebForms
     {
         private readonly ServerReport serverReport = new ServerReport();
 
-        public ProcessingMode ProcessingMode { get; set; }
-
         public ServerReport ServerReport
         {
             get { return serverReport; }
@@ -59,37 +57,15 @@ namespace Microsoft.Reporting.WebForms
                 var credentials = serverReport.ReportServerCredentials.NetworkCredentials;
                 request.Credentials = credentials;
                 request.PreAuthenticate = true;
-                var credential = credentials == null ? null : credentials.GetCredential(uri, "Basic");
-                if (credential != null)
-                {
-                    var user = string.IsNullOrEmpty(credential.Domain) ? credential.UserName : credential.Domain + "\\" + credential.UserName;
-                    var token = Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + credential.Password));
-                    request.Headers[HttpRequestHeader.Authorization] = "Basic " + token;
-                }
+                var credential = credentials.GetCredential(uri, "Basic");
+                request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(credential.UserName + ":" + credential.Password));
             }
 
             using (var response = (HttpWebResponse)request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream(), ResponseEncoding(response.ContentType)))
+            using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
             {
                 return reader.ReadToEnd();
             }
-        }
-
-        private static Encoding ResponseEncoding(string contentType)
-        {
-            const string key = "charset=";
-            var at = contentType == null ? -1 : contentType.IndexOf(key, StringComparison.OrdinalIgnoreCase);
-            if (at >= 0)
-            {
-                try
-                {
-                    return Encoding.GetEncoding(contentType.Substring(at + key.Length).Split(';')[0].Trim().Trim('"'));
-                }
-                catch (ArgumentException)
-                {
-                }
-            }
-            return Encoding.UTF8;
         }
     }
 }

@@ -1,28 +1,38 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Web.Mvc;
 using System.Web.Script.Serialization;
 
 namespace SoldeVex.PriveBex.Web.UI.Tests
 {
     /// <summary>
-    /// An action's answer as the browser reads it: the JSON MVC writes (JavaScriptSerializer), read back.
+    /// An action's answer as the browser reads it: the JSON MVC writes (JavaScriptSerializer), read back,
+    /// from a JsonResult, its data, or JSON text.
     /// </summary>
     public static class BrowserJson
     {
-        public static Dictionary<string, object> Read(object data)
+        private static readonly JavaScriptSerializer Serializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
+
+        public static dynamic Read(object answer)
         {
-            var serializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
-            return serializer.Deserialize<Dictionary<string, object>>(data as string ?? serializer.Serialize(data));
+            var result = answer as JsonResult;
+            return Serializer.DeserializeObject(answer as string ?? Serializer.Serialize(result != null ? result.Data : answer));
         }
 
-        public static Dictionary<string, object> Row(object data, int index = 0)
+        public static string Text(object answer)
         {
-            return (Dictionary<string, object>)((IList)Read(data)["data"])[index];
+            return Read(answer)["message"]["text"];
         }
 
-        public static IList Rows(object data)
+        public static List<Dictionary<string, object>> Rows(object answer)
         {
-            return (IList)Read(data)["data"];
+            return ((IEnumerable)Read(answer)["data"]).Cast<Dictionary<string, object>>().ToList();
+        }
+
+        public static Dictionary<string, object> Row(object answer)
+        {
+            return Rows(answer)[0];
         }
     }
 }

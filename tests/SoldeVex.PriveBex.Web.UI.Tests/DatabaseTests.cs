@@ -38,7 +38,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
 
         private static List<object> Column(string json, string name)
         {
-            return ((IEnumerable)Seen.Json(json)).Cast<Dictionary<string, object>>().Select(row => row[name]).ToList();
+            return ((IEnumerable)BrowserJson.Read(json)).Cast<Dictionary<string, object>>().Select(row => row[name]).ToList();
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             Assert.Equal("R1", (string)index.ViewBag.Root);
             Assert.Equal("M2", (string)index.ViewBag.MenuId);
             Assert.Equal("1", saved);
-            Assert.Equal(new object[] { new Dictionary<string, object> { { "variant_group", "G" }, { "page_name", "/Application" } } }, Seen.Json(rows));
+            Assert.Equal(new object[] { new Dictionary<string, object> { { "variant_group", "G" }, { "page_name", "/Application" } } }, BrowserJson.Read(rows));
             Assert.Equal(new[] { "EN", "IDN" }, Column(languages, "LangId"));
             Assert.Equal(new[] { "variant_name", "variant_version", "variant_group", "page_name", "data" }, Column(columns, "ColumnName"));
         }

@@ -3,36 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
-using System.Web.Script.Serialization;
 using SoldeVex.PriveBex.Core.Application.Message;
 using SoldeVex.PriveBex.Web.UI.Controllers;
 using Xunit;
 
 namespace SoldeVex.PriveBex.Web.UI.Tests
 {
-    /// <summary>
-    /// The JSON the browser gets from a JsonResult (written by JavaScriptSerializer) or from a JSON string, read back.
-    /// </summary>
-    internal static class Seen
-    {
-        private static readonly JavaScriptSerializer Serializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
-
-        public static dynamic Json(object result)
-        {
-            return Serializer.DeserializeObject(result as string ?? Serializer.Serialize(((JsonResult)result).Data));
-        }
-
-        public static string Text(object result)
-        {
-            return Json(result)["message"]["text"];
-        }
-
-        public static List<Dictionary<string, object>> Rows(object result)
-        {
-            return ((IEnumerable)Json(result)["data"]).Cast<Dictionary<string, object>>().ToList();
-        }
-    }
-
     public class ModuleTests
     {
         private static string NewId()
@@ -50,10 +26,10 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var deleted = devt.DeleteTravelMaintenance(new FormCollection { { "header", "[{\"TravelID\":\"" + id + "\"}]" } });
             var cost = new Site().Controller<TravelController>().GetCalculatedCostTravel(new FormCollection { { "CostData", "[{\"Amount\":150,\"Qty\":2},{\"Amount\":40}]" } });
 
-            Assert.Equal("2 row(s) saved in Travel", Seen.Text(saved));
-            Assert.Equal(new[] { "header", "cost" }, Seen.Rows(saved).Select(r => r["_part"]));
-            Assert.Equal("2 row(s) deleted from Travel", Seen.Text(deleted));
-            Assert.Equal(340, Seen.Json(cost)["data"]["TotalCost"]);
+            Assert.Equal("2 row(s) saved in Travel", BrowserJson.Text(saved));
+            Assert.Equal(new[] { "header", "cost" }, BrowserJson.Rows(saved).Select(r => r["_part"]));
+            Assert.Equal("2 row(s) deleted from Travel", BrowserJson.Text(deleted));
+            Assert.Equal(340, BrowserJson.Read(cost)["data"]["TotalCost"]);
         }
 
         [Fact]
@@ -65,9 +41,9 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var saved = devt.SaveLoanMaintenance(new FormCollection { { "header", "[{\"LoanID\":\"" + id + "\",\"EmployeeID\":\"E7\"}]" }, { "payment", "[{\"LoanID\":\"" + id + "\",\"Amount\":\"500\"}]" }, { "action", "0" } });
             var deleted = devt.DeleteLoanMaintenance(new FormCollection { { "header", "[{\"LoanID\":\"" + id + "\"}]" } });
 
-            Assert.Equal("2 row(s) saved in Loan", Seen.Text(saved));
-            Assert.Equal("2 row(s) deleted from Loan", Seen.Text(deleted));
-            Assert.Equal(new[] { "header", "payment" }, Seen.Rows(deleted).Select(r => r["_part"]));
+            Assert.Equal("2 row(s) saved in Loan", BrowserJson.Text(saved));
+            Assert.Equal("2 row(s) deleted from Loan", BrowserJson.Text(deleted));
+            Assert.Equal(new[] { "header", "payment" }, BrowserJson.Rows(deleted).Select(r => r["_part"]));
         }
 
         [Fact]
@@ -80,10 +56,10 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var claim = new Site().Controller<MedicalController>().CalculateClaim(new FormCollection { { "param", "[{\"Amount\":75,\"Qty\":2},{\"Amount\":30}]" }, { "EmployeeID", "E9" }, { "TreatmentType", "OUT" }, { "FamilyCategory", "SELF" }, { "StartDate", "20240101" }, { "EndDate", "20241231" } });
             var deleted = devt.DeleteClaim(new FormCollection { { "header", "[{\"ClaimID\":\"" + id + "\"}]" } });
 
-            Assert.Equal("2 row(s) saved in Claim", Seen.Text(saved));
-            Assert.Equal("E9", Seen.Json(claim)["data"]["EmployeeID"]);
-            Assert.Equal(180, Seen.Json(claim)["data"]["TotalClaim"]);
-            Assert.Equal("2 row(s) deleted from Claim", Seen.Text(deleted));
+            Assert.Equal("2 row(s) saved in Claim", BrowserJson.Text(saved));
+            Assert.Equal("E9", BrowserJson.Read(claim)["data"]["EmployeeID"]);
+            Assert.Equal(180, BrowserJson.Read(claim)["data"]["TotalClaim"]);
+            Assert.Equal("2 row(s) deleted from Claim", BrowserJson.Text(deleted));
         }
 
         [Fact]
@@ -103,7 +79,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var months = ((IEnumerable)((SolreraResult)view.ViewData["calData"]).data).Cast<Dictionary<string, object>>().ToList();
             Assert.Equal(12, months.Count);
             Assert.Equal(262, months.Sum(m => (int)m["WorkDays"]));
-            Assert.Equal(new[] { "20240101", "20240102", "20240103", "20240104", "20240105" }, Seen.Rows(loaded).Select(r => r["Date"]));
+            Assert.Equal(new[] { "20240101", "20240102", "20240103", "20240104", "20240105" }, BrowserJson.Rows(loaded).Select(r => r["Date"]));
         }
 
         [Fact]
@@ -115,7 +91,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             py.CreatePayrollControl(new FormCollection { { "param", "{\"PayrollArea\":\"" + area + "\",\"Period\":\"202401\"}" } });
             var found = py.GetPayrollControl(new FormCollection { { "param", "{\"PayrollArea\":\"" + area + "\"}" } });
 
-            Assert.Equal("202401", Seen.Rows(found).Single()["Period"]);
+            Assert.Equal("202401", BrowserJson.Rows(found).Single()["Period"]);
         }
 
         [Fact]
@@ -125,8 +101,8 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
 
             var answer = new Site().Controller<TalentController>().TalentCalculation(new FormCollection { { "EmpID", emp }, { "Job", "J10" }, { "MenuId", "TAL01" } });
 
-            Assert.Equal("Echo of 3 field(s)", Seen.Text(answer));
-            Assert.Equal(new Dictionary<string, object> { { "EmpID", emp }, { "Job", "J10" }, { "MenuId", "TAL01" } }, Seen.Rows(answer).Single());
+            Assert.Equal("Echo of 3 field(s)", BrowserJson.Text(answer));
+            Assert.Equal(new Dictionary<string, object> { { "EmpID", emp }, { "Job", "J10" }, { "MenuId", "TAL01" } }, BrowserJson.Rows(answer).Single());
         }
 
         [Fact]
@@ -136,7 +112,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
 
             var answer = new Site().Controller<PerformanceController>().getListTableRef(new FormCollection { { "AppType", "ANNUAL" }, { "EmpID", emp } });
 
-            Assert.Equal(new Dictionary<string, object> { { "_appraisal_type", "ANNUAL" }, { "_empid", emp } }, Seen.Rows(answer).Single());
+            Assert.Equal(new Dictionary<string, object> { { "_appraisal_type", "ANNUAL" }, { "_empid", emp } }, BrowserJson.Rows(answer).Single());
         }
 
         [Fact]
@@ -144,7 +120,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
         {
             var answer = new Site().Controller<BudgetController>().MPPHeadCount(new FormCollection { { "now", "20240301" }, { "ObjectClass", "O" }, { "ObjectID", "10000002" } });
 
-            Assert.Equal(new Dictionary<string, object> { { "now", "20240301" }, { "ObjectClass", "O" }, { "ObjectID", "10000002" } }, Seen.Rows(answer).Single());
+            Assert.Equal(new Dictionary<string, object> { { "now", "20240301" }, { "ObjectClass", "O" }, { "ObjectID", "10000002" } }, BrowserJson.Rows(answer).Single());
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
 
         private static IEnumerable<object> Ids(object result)
         {
-            return Seen.Rows(result).Select(node => node["id"]);
+            return BrowserJson.Rows(result).Select(node => node["id"]);
         }
 
         [Fact]
@@ -41,7 +41,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var items = chart.getItemOrgChart(new FormCollection { { "StartDate", "20240101" }, { "EndDate", "" }, { "ObjectID", "O10000002" }, { "Template", "T1" }, { "param_layer", "2" }, { "Staff", "1" } });
             var view = (ViewResult)chart.ViewOrgChart("20240101", "20241231", "O10000002", "T1", "2", "1");
 
-            Assert.Equal(new[] { "O10000002", "S20000001", "CC30000001" }, ((IEnumerable)Seen.Json(items)).Cast<Dictionary<string, object>>().Select(item => item["id"]));
+            Assert.Equal(new[] { "O10000002", "S20000001", "CC30000001" }, ((IEnumerable)BrowserJson.Read(items)).Cast<Dictionary<string, object>>().Select(item => item["id"]));
             Assert.Equal("OrgChartView", view.ViewName);
             Assert.Equal("20240101,O10000002,T1,2,1", view.ViewData["scriptJS"]);
         }
@@ -55,7 +55,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var costCenter = orm.GetRelObjectTreeAsyncOld("CC30000001", "T1", "20240101");
 
             Assert.Equal(new[] { "O10000002", "O10000003" }, Ids(children));
-            Assert.Equal("Finance Cost Center", Seen.Rows(costCenter).Single()["text"]);
+            Assert.Equal("Finance Cost Center", BrowserJson.Rows(costCenter).Single()["text"]);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var report = site.Controller<ReportController>();
 
             var set = report.SetParamReport(new FormCollection { { "ReportID", "RPT001" }, { "selection", "1" }, { "CompanyID", company }, { "EmployeeID", "E42" } });
-            Assert.True(Seen.Json(set)["success"]);
+            Assert.True(BrowserJson.Read(set)["success"]);
             Assert.Equal(company, site.Session["CompanyID"]);
             var view = (ViewResult)report.ViewReportInline("RPT001", "1");
 
@@ -33,7 +33,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             Assert.Equal("/HR/EmployeeList", view.ViewData["report"]);
 
             // As Views/Report/ReportGeneral.aspx sets up its ReportViewer.
-            var viewer = new ReportViewer { ProcessingMode = ProcessingMode.Remote };
+            var viewer = new ReportViewer();
             viewer.ServerReport.ReportServerUrl = new Uri(ConfigurationManager.AppSettings["SvcUrlReport"]);
             viewer.ServerReport.ReportPath = (string)view.ViewData["report"];
             viewer.ServerReport.ReportServerCredentials = new MyReportServerCredentialsWebForm();
@@ -51,7 +51,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var id = "RPT" + Guid.NewGuid().ToString("N");
             var report = new Site().Controller<ReportController>();
 
-            Assert.Equal("Report ID is not found", Seen.Text(report.SetParamReport(new FormCollection { { "ReportID", id }, { "selection", "1" } })));
+            Assert.Equal("Report ID is not found", BrowserJson.Text(report.SetParamReport(new FormCollection { { "ReportID", id }, { "selection", "1" } })));
             Assert.Equal("Report catalog null", ((ContentResult)report.ViewReportInline(id, "1")).Content);
         }
 

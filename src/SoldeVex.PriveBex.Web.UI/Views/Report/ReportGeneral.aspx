@@ -15,7 +15,6 @@
             parameters.Add(new ReportParameter(pair.Key, pair.Value == null ? string.Empty : pair.Value.ToString()));
         }
     }
-    ReportViewer1.ProcessingMode = ProcessingMode.Remote;
     ReportViewer1.ServerReport.ReportServerUrl = new Uri(ConfigurationManager.AppSettings["SvcUrlReport"]);
     ReportViewer1.ServerReport.ReportPath = (string)ViewData["report"];
     ReportViewer1.ServerReport.ReportServerCredentials = new SoldeVex.PriveBex.Web.UI.MyReportServerCredentialsWebForm();
