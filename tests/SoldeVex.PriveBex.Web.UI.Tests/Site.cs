@@ -9,7 +9,11 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Moq;
+using Xunit;
 using SoldeVex.PriveBex.Web.Util;
+
+// One test at a time: Site hands the configuration back from System.Web once, and the stand-in's store is shared.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SoldeVex.PriveBex.Web.UI.Tests
 {
