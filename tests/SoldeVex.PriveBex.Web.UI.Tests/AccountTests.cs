@@ -89,7 +89,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             Assert.Equal("/Account/Login?returnUrl=%2FDevt%2FGetUser%3Ftab%3D1", site.RedirectedTo);
         }
 
-        private static ActionResult SignIn(Site site, string userName, string password)
+        internal static ActionResult SignIn(Site site, string userName, string password)
         {
             return site.Controller<AccountController>().Login(new FormCollection { { "username", userName }, { "password", password }, { "language", "IDN" } });
         }
@@ -132,7 +132,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
                 site.Session[pair.Key] = pair.Value;
             }
             var account = site.Controller<AccountController>();
-            var result = action == "Login" ? account.Login(new FormCollection { { "username", userName }, { "password", password }, { "language", "IDN" } }) : account.Logout();
+            var result = action == "Login" ? AccountTests.SignIn(site, userName, password) : account.Logout();
             var seen = site.Session.ToDictionary(p => p.Key, p => Convert.ToString(p.Value));
             var route = result as RedirectToRouteResult;
             seen["Redirect"] = route != null ? route.RouteValues["controller"] + "/" + route.RouteValues["action"] : ((RedirectResult)result).Url;
