@@ -4,10 +4,12 @@
 - POST /{Service}.asmx/{Method} (form-urlencoded) answers an ASMX <string> holding a SolreraResult
   JSON {success, message {type, text}, data, totalRecords}. Nothing is canned: each answer is computed
   from the fields sent and from an in-memory store seeded from seed.json (beside this file).
-  Save/Create/Update/Generate/Alter/Assign/Insert* store rows in a table, Get/Load/Search/View* read
-  them back (filtered, paged), Delete/Remove* remove them, Upload* report on the uploaded file, other
-  methods echo their fields. Sign-in issues tokens, CheckLicense always refuses, and the methods under
-  "special methods" compute their own answers (messages, menus, field texts, org tree, work days...).
+  Save/Create/Update/Generate/Alter/Assign/Insert* store rows in a table (Update* and action=1 replace
+  the row with the same key), Get/Load/Search/View* read them back (filtered, paged), Delete/Remove*
+  remove them, Upload* report on the uploaded file, other methods echo their fields. TABLES names the
+  rule and table of the methods whose name doesn't give them; seed.json's "tables" holds first rows.
+  Sign-in issues tokens, CheckLicense always refuses, and the methods under "special methods" compute
+  their own answers (messages, menus, field texts, org tree, work days, head counts, claim status...).
 - POST /api/{controller}/{method} echoes the controller, the method and the raw body.
 - GET/POST /ReportServer?/Folder/Report&rs:Command=Render&rs:Format=HTML4.0|PDF&Name=value demands
   HTTP Basic auth (reportUser/reportPassword) and renders the report path and its parameters as an
@@ -21,13 +23,16 @@ from urllib.parse import parse_qsl, unquote, unquote_plus, urlsplit
 HERE = os.path.dirname(os.path.abspath(__file__))
 SETTINGS, SEED = [json.load(open(os.path.join(HERE, n), encoding="utf-8")) for n in ("settings.json", "seed.json")]
 ORG = [dict(o) for o in SEED["orgTree"]]  # the org tree; AssignToObject / DelimitObject change it
-STORE = {}      # lower-case table name -> list of rows
+STORE = {t.lower(): [dict(r) for r in rs] for t, rs in SEED["tables"].items()}  # lower-case table name -> rows
 SESSIONS = {}   # token -> {"Token", "LdapID", "UserName", "LangId"}
 LOCK = threading.RLock()
 IGNORED = {"token", "outputtype"}
 NOT_CONDITIONS = IGNORED | {"tablename", "tbl", "param", "start", "limit", "page", "action"}
 SAVE = {"Save", "Create", "Update", "Generate", "Alter", "Assign", "Insert"}
 GET, DELETE = {"Get", "Load", "Search", "View"}, {"Delete", "Remove"}
+TABLES = {"savetopayroll": ("Save", "MDToPayroll"), "get_view_md_to_payroll": ("Get", "MDToPayroll"),
+          "get_execute_md_to_payroll": ("Get", "MDToPayroll"), "deleterecordmdtopayroll": ("Delete", "MDToPayroll"),
+          "payrollexecution": ("Save", "PayrollList"), "getdeletepayrolllist": ("Get", "PayrollList")}
 AUTO_ID = {"sfilecatalog"}  # tables whose new rows without an Id get max(Id) + 1
 DAYS = ["Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday", "Sunday"]
 NODE_KEYS = ("text", "ObjectClass", "ObjectID", "Abbreviation", "ParentClass", "ParentID", "StartDate", "EndDate")
@@ -150,11 +155,11 @@ def do_echo(f, _method=""):
     scal, lists, crit = split(f)
     return result(True, "Echo of %d field(s)" % len(f.items), [{**scal, **lists, **dict(crit)}], 1)
 
-def do_save(table, f):
+def do_save(table, f, update=False):
     scal, lists, _ = split(f)
-    new = [dict(r, _part=name) for name, rs in lists.items() for r in rs] if lists else \
+    new = [dict(r) for rs in lists.values() for r in rs] if lists else \
         [{k: v for k, v in scal.items() if k.lower() not in ("tablename", "tbl", "action")}]
-    tbl, update, saved = rows(table), f("action") == "1", []
+    tbl, update, saved = rows(table), update or f("action") == "1", []
     for r in (r for r in new if r):
         if table.lower() in AUTO_ID and ci_get(r, "Id") in (None, ""):
             r = {"Id": max_id(tbl) + 1, **{k: v for k, v in r.items() if k.lower() != "id"}}
@@ -340,6 +345,14 @@ def calculate(f, method):
         return result(True, "Claim of %s" % f("EmployeeID"), {"EmployeeID": f("EmployeeID"), "TotalClaim": total})
     return result(True, "Cost of %d item(s)" % len(items), {"TotalCost": total, "Items": len(items)})
 
+@special("MassUpdateClaimStatus")
+def mass_update_claim_status(f, _):
+    ids = {str(ci_get(r, "ClaimID")) for r in as_json(f("data")) or [] if isinstance(r, dict)}
+    changed = [r for r in rows("Claim") if str(ci_get(r, "ClaimID")) in ids]
+    for r in changed:
+        r["ClaimStatus"] = f("ClaimStatus")
+    return result(True, "%d claim row(s) set to %s" % (len(changed), f("ClaimStatus")), changed)
+
 @special("GetPlafon", "GetNowDate", "ExportMasterData", "ExportORMMDType")
 def misc(f, method):
     if method == "GetPlafon":
@@ -379,6 +392,15 @@ def get_object_orm(f, _):
     if o is None or o["StartDate"] > d2 or o["EndDate"] < d1:
         return result(False, "Object %s%s not found in %s-%s" % (f("ObjectClass"), f("ObjectID"), d1, d2), [])
     return nodes([o], d1, d2, "object")
+
+@special("MPPHeadCount", "MPPVacant")
+def mpp(f, method):
+    d, o, what = ymd(f("now"), today()), find_obj(f("ObjectClass"), f("ObjectID")), method[3:]
+    if o is None or o["StartDate"] > d or o["EndDate"] < d:
+        return result(False, "Object %s%s not found on %s" % (f("ObjectClass"), f("ObjectID"), d), [])
+    n = sum(x.get(what, 0) for x in [o] + descendants(o, d, d))
+    return result(True, "%s of %s%s on %s: %d" % (what, o["ObjectClass"], o["ObjectID"], d, n),
+                  [{"now": d, "ObjectClass": o["ObjectClass"], "ObjectID": o["ObjectID"], what: n}])
 
 @special("GetCostCenter")
 def get_cost_center(f, _):
@@ -442,9 +464,12 @@ def call(method, pairs):
         return SPECIAL[method.lower()](f, method)
     if verb == "Upload":
         return do_upload(f, method)
-    for verbs, fn in ((SAVE, do_save), (GET, do_get), (DELETE, do_delete)):
+    verb, table = TABLES.get(method.lower(), (verb, table_of(method, f)))
+    if verb in SAVE:
+        return do_save(table, f, verb == "Update")
+    for verbs, fn in ((GET, do_get), (DELETE, do_delete)):
         if verb in verbs:
-            return fn(table_of(method, f), f)
+            return fn(table, f)
     return do_echo(f)
 
 def make_pdf(lines):

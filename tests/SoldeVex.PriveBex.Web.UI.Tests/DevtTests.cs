@@ -30,6 +30,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             {
                 var sheet = new HSSFWorkbook(stream).GetSheetAt(0);
                 var header = sheet.GetRow(0).Cells.Select(c => c.StringCellValue).ToList();
+                Assert.Equal(new[] { "EmpID", "Name" }, header);
                 Assert.Equal("Ann", sheet.GetRow(1).GetCell(header.IndexOf("Name")).StringCellValue);
                 Assert.Equal("E1", sheet.GetRow(1).GetCell(header.IndexOf("EmpID")).StringCellValue);
                 Assert.Null(sheet.GetRow(2));

@@ -27,7 +27,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var cost = new Site().Controller<TravelController>().GetCalculatedCostTravel(new FormCollection { { "CostData", "[{\"Amount\":150,\"Qty\":2},{\"Amount\":40}]" } });
 
             Assert.Equal("2 row(s) saved in Travel", BrowserJson.Text(saved));
-            Assert.Equal(new[] { "header", "cost" }, BrowserJson.Rows(saved).Select(r => r["_part"]));
+            Assert.Equal(new Dictionary<string, object> { { "TravelID", id }, { "Amount", "150" } }, BrowserJson.Rows(saved)[1]);
             Assert.Equal("2 row(s) deleted from Travel", BrowserJson.Text(deleted));
             Assert.Equal(340, BrowserJson.Read(cost)["data"]["TotalCost"]);
         }
@@ -43,7 +43,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
 
             Assert.Equal("2 row(s) saved in Loan", BrowserJson.Text(saved));
             Assert.Equal("2 row(s) deleted from Loan", BrowserJson.Text(deleted));
-            Assert.Equal(new[] { "header", "payment" }, BrowserJson.Rows(deleted).Select(r => r["_part"]));
+            Assert.Equal(new Dictionary<string, object> { { "LoanID", id }, { "Amount", "500" } }, BrowserJson.Rows(deleted)[1]);
         }
 
         [Fact]
@@ -83,15 +83,16 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
         }
 
         [Fact]
-        public void PayrollControlIsCreatedThenFound()
+        public void PayrollControlIsCreatedUpdatedThenFound()
         {
             var area = NewId();
             var py = new Site().Controller<PYController>();
 
-            py.CreatePayrollControl(new FormCollection { { "param", "{\"PayrollArea\":\"" + area + "\",\"Period\":\"202401\"}" } });
+            py.CreatePayrollControl(new FormCollection { { "param", "[{\"PayrollArea\":\"" + area + "\",\"Period\":\"202401\"}]" } });
+            py.UpdatePayrollControl(new FormCollection { { "param", "[{\"PayrollArea\":\"" + area + "\",\"Period\":\"202401\",\"Status\":\"LOCKED\"}]" } });
             var found = py.GetPayrollControl(new FormCollection { { "param", "{\"PayrollArea\":\"" + area + "\"}" } });
 
-            Assert.Equal("202401", BrowserJson.Rows(found).Single()["Period"]);
+            Assert.Equal("LOCKED", BrowserJson.Rows(found).Single()["Status"]);
         }
 
         [Fact]
@@ -116,15 +117,15 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
         }
 
         [Fact]
-        public void BudgetHeadCountSendsTheObjectAndDate()
+        public void BudgetHeadCountCountsTheObjectAndTheObjectsUnderIt()
         {
             var answer = new Site().Controller<BudgetController>().MPPHeadCount(new FormCollection { { "now", "20240301" }, { "ObjectClass", "O" }, { "ObjectID", "10000002" } });
 
-            Assert.Equal(new Dictionary<string, object> { { "now", "20240301" }, { "ObjectClass", "O" }, { "ObjectID", "10000002" } }, BrowserJson.Rows(answer).Single());
+            Assert.Equal(3, BrowserJson.Row(answer)["HeadCount"]);
         }
 
         [Fact]
-        public void ELearningKeepsTheMaterialAndExamForTheirViews()
+        public void ELearningListsACourseDetailsAndKeepsTheMaterialAndExamForTheirViews()
         {
             var site = new Site();
             var learning = site.Controller<ELearningController>();
@@ -132,8 +133,10 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
 
             learning.SetParamELearningMateri(new FormCollection { { "FileType", "pdf" }, { "FileData", "intro.pdf" } });
             learning.SetParamELearningExam(new FormCollection { { "Course", course }, { "ObjectID", "E1" } });
+            var details = BrowserJson.Read(learning.GetELearningCourseDetail(new FormCollection { { "Course", "SAFE101" }, { "TrainingType", "ONLINE" } }))["Data"]["data"];
 
             Assert.Equal(new[] { "pdf", "intro.pdf", course, "E1" }, new[] { "FileType", "FileData", "Course", "Objectid" }.Select(k => site.Session[k]));
+            Assert.Equal(new[] { "Introduction", "Fire drill" }, ((IEnumerable)details).Cast<Dictionary<string, object>>().Select(d => d["Title"]));
         }
     }
 }
