@@ -133,10 +133,10 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
 
             learning.SetParamELearningMateri(new FormCollection { { "FileType", "pdf" }, { "FileData", "intro.pdf" } });
             learning.SetParamELearningExam(new FormCollection { { "Course", course }, { "ObjectID", "E1" } });
-            var details = BrowserJson.Read(learning.GetELearningCourseDetail(new FormCollection { { "Course", "SAFE101" }, { "TrainingType", "ONLINE" } }))["Data"]["data"];
+            var details = BrowserJson.Rows(((JsonResult)learning.GetELearningCourseDetail(new FormCollection { { "Course", "SAFE101" }, { "TrainingType", "ONLINE" } })).Data);
 
             Assert.Equal(new[] { "pdf", "intro.pdf", course, "E1" }, new[] { "FileType", "FileData", "Course", "Objectid" }.Select(k => site.Session[k]));
-            Assert.Equal(new[] { "Introduction", "Fire drill" }, ((IEnumerable)details).Cast<Dictionary<string, object>>().Select(d => d["Title"]));
+            Assert.Equal(new[] { "Introduction", "Fire drill" }, details.Select(d => d["Title"]));
         }
     }
 }
