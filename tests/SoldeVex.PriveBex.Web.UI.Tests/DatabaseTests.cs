@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data.Common;
 using System.Linq;
+using System.Security.Principal;
 using System.Web.Mvc;
+using Moq;
 using SoldeVex.PriveBex.Web.UI.Controllers;
 using Xunit;
 
@@ -69,6 +71,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var saved = app.SolreraDataPostMethod(new FormCollection { { "MethodName", "SaveVariantData" }, { "Data", "{\"variant_name\":\"" + variant + "\",\"page_name\":\"/Application\",\"variant_version\":\"1\",\"variant_group\":\"G\",\"data\":\"{}\"}" } });
             var rows = app.SolreraDataPostMethod(new FormCollection { { "MethodName", "RetrieveData" }, { "TableName", "svariant" }, { "parameters", "{\"fields\":[\"variant_group\",\"page_name\"],\"whereConditions\":[\"variant_name='" + variant + "'\"],\"sortFields\":[\"page_name desc\"]}" } });
             var languages = app.SolreraDataPostMethod(new FormCollection { { "MethodName", "RetrieveListOfLanguage" }, { "parameters", "{}" } });
+            var languagesWithoutParameters = app.SolreraDataPostMethod(new FormCollection { { "MethodName", "RetrieveListOfLanguage" } });
             var columns = app.SolreraDataPostMethod(new FormCollection { { "MethodName", "RetrieveListOfColumnsAttributes" }, { "TableName", "svariant" } });
 
             Assert.Equal("R1", (string)index.ViewBag.Root);
@@ -76,15 +79,21 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             Assert.Equal("1", saved);
             Assert.Equal(new object[] { new Dictionary<string, object> { { "variant_group", "G" }, { "page_name", "/Application" } } }, BrowserJson.Read(rows));
             Assert.Equal(new[] { "EN", "IDN" }, Column(languages, "LangId"));
+            Assert.Equal(languages, languagesWithoutParameters);
             Assert.Equal(new[] { "variant_name", "variant_version", "variant_group", "page_name", "data" }, Column(columns, "ColumnName"));
         }
 
         [Fact]
-        public void TablePatternListsTheMatchingTablesOnly()
+        public void TablePatternListsTheMatchingTablesOnlyAndOnlyToASignedInUser()
         {
             var tables = new Site().Controller<ApplicationController>().SolreraDataPostMethod(new FormCollection { { "MethodName", "RetrieveListOfTable" }, { "TableName", "suser*" } });
+            var anonymous = new Site().Controller<ApplicationController>();
+            Mock.Get(anonymous.HttpContext).Setup(c => c.User).Returns(new GenericPrincipal(new GenericIdentity(""), new string[0]));
+
+            anonymous.ActionInvoker.InvokeAction(anonymous.ControllerContext, "SolreraDataPostMethod");
 
             Assert.Equal(UserTables, Column(tables, "TableName"));
+            Mock.Get(anonymous.Response).VerifySet(r => r.StatusCode = 401);
         }
     }
 }

@@ -18,10 +18,14 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
         {
             var bytes = Encoding.ASCII.GetBytes("xls " + Guid.NewGuid());
             var site = new Site { Session = { { "Token", "t" } } };
-            site.Files["File"] = Tuple.Create("balance.xls", bytes);
+            site.Files["File"] = Tuple.Create("Balance.XLS", bytes);
+            var devt = site.Controller<DevtController>();
+            var simulate = new FormCollection { { "Table", "PAYCUMM" }, { "UploadExecute", "0" } };
 
             var row = BrowserJson.Row(site.Controller<UploadController>().UploadBalance(new FormCollection { { "Table", "GLBALANCE" }, { "CompanyID", "C01" } }).Data);
+            var simulated = new[] { site.Controller<UploadController>().UploadInitPayCumm(simulate), devt.UploadInitPayCumm(simulate), devt.UploadMasterData(simulate) };
 
+            Assert.Equal(new[] { "True", "True", "True" }, simulated.Select(r => BrowserJson.Row(r.Data)["simulate"]));
             Assert.Equal(bytes.Length, row["FileSize"]);
             Assert.Equal("C01", row["CompanyID"]);
             Assert.StartsWith(Path.Combine(Site.WebRoot, "Uploads"), (string)row["FilePath"]);
@@ -46,13 +50,20 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             Assert.Equal(new object[] { "E001.jpg", "E002.jpg" }, ((IList)row["Files"]).Cast<object>());
             Assert.Contains((string)site.Session["Token"], (string)row["ExtractFolder"]);
             Assert.Equal("1", row["isUploadEmpPicture"]);
+
+            site.Files["File"] = Tuple.Create("broken.zip", Encoding.ASCII.GetBytes("not a zip"));
+            var broken = BrowserJson.Read(((JsonResult)site.Controller<DevtController>().UploadPhoto(new FormCollection())).Data);
+
+            Assert.False((bool)broken["success"]);
+            Assert.StartsWith("Upload failed: ", (string)broken["message"]["text"]);
+            Assert.False(File.Exists(Path.Combine(Site.WebRoot, "Photos") + "\\broken.zip"));
         }
 
         [Fact]
         public void UploadFileCataloguesTheBytesUnderTheNextIdAndDownloadFileReturnsThem()
         {
             var bytes = Encoding.ASCII.GetBytes("%PDF " + Guid.NewGuid());
-            var name = Guid.NewGuid().ToString("N") + ".pdf";
+            var name = "CV \"final\" " + Guid.NewGuid().ToString("N") + ".pdf";
             var site = new Site { Session = { { "Token", "t" } } };
             site.Files["File"] = Tuple.Create(name, bytes);
             var devt = site.Controller<DevtController>();

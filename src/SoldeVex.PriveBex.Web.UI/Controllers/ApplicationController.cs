@@ -36,6 +36,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             return View();
         }
 
+        [Authorize]
         public virtual string SolreraDataPostMethod(FormCollection form)
         {
             var action = form["MethodName"];
@@ -49,6 +50,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             if (form["parameters"] != null)
             {
                 solreraBIParams.Parameters = JsonConvert.DeserializeObject<Models.Parameter>(form["parameters"].ToString());
+            }
+            else
+            {
+                solreraBIParams.Parameters = new Models.Parameter();
             }
 
             switch (action)

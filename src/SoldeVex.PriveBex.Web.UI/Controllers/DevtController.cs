@@ -12,6 +12,7 @@ using System.Web;
 using System.Web.Mvc;
 using Microsoft.Reporting.WebForms;
 using Newtonsoft.Json;
+using SoldeVex.PriveBex.Core.Application;
 using SoldeVex.PriveBex.Core.Application.Message;
 using SoldeVex.PriveBex.Core.Web;
 using SoldeVex.PriveBex.Common;
@@ -621,7 +622,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 }
             }
 
-            return Content(string.Format("{{ \"success\" : \"{4}\", \"FileName\" : \"{0}\", \"msg\" : \"{1}\", \"content_type\" : \"{2}\", \"ID\" : \"{3}\" }}", _empori, _msg, _contentType, headId, _isMultiFile));
+            return Content(string.Format("{{ \"success\" : \"{4}\", \"FileName\" : \"{0}\", \"msg\" : \"{1}\", \"content_type\" : \"{2}\", \"ID\" : \"{3}\" }}", HttpUtility.JavaScriptStringEncode(_empori), HttpUtility.JavaScriptStringEncode(_msg), HttpUtility.JavaScriptStringEncode(_contentType), HttpUtility.JavaScriptStringEncode(headId), _isMultiFile));
         }
 
         //without saving, get file data from server
@@ -959,7 +960,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             bool force = (form["ForceSaveData"] == "1") ? true : false;
             string TableName = form["Table"];
             string excute = form["UploadExecute"];
-            bool simulate = (excute == "01") ? true : false;
+            bool simulate = (excute == "0") ? true : false;
 
             string[] AllowedFileExtensions = new string[] { "xls", "xlsx" };
             HttpPostedFileBase file = Request.Files["File"];
@@ -974,7 +975,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             if (null != file)
             {
                 string ext = System.IO.Path.GetExtension(file.FileName);
-                if (AllowedFileExtensions.Contains(ext.TrimStart(new char[] { '.' })))
+                if (AllowedFileExtensions.Contains(ext.ToLower().TrimStart(new char[] { '.' })))
                 {
                     //generate the filename
                     string guid = System.Guid.NewGuid().ToString();
@@ -1000,7 +1001,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                         {
                             var API = "Element.asmx";
                             var METHOD_NAME = "UploadMasterData";
-                            var _param = "tableName=" + TableName + "&tmpFilePath=" + filePath + "&Token=" + token + "&forceAction=" + force + "&simulate=" + simulate + "&OutputType=JSON";
+                            var _param = "tableName=" + HttpUtility.UrlEncode(TableName) + "&tmpFilePath=" + filePath + "&Token=" + token + "&forceAction=" + force + "&simulate=" + simulate + "&OutputType=JSON";
 
                             json = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + API, METHOD_NAME, _param));
 
@@ -1009,8 +1010,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        if (System.IO.File.Exists(filePath)) System.IO.File.Delete(filePath);
+                        json = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, ex.Message) });
                     }
                 }
             }
@@ -1046,7 +1049,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var API = "Element.asmx";
                 var METHOD_NAME = "ExportMasterData";
-                var _param = "tableName=" + table + "&periodSt=" + periodSt + "&periodEnd=" + periodEnd + "&empStart=" + empStart + "&empEnd=" + empEnd + "&createBy=" + CreateBy + "&createSt=" + createSt + "&createEnd=" + createEnd + "&changeBy=" + ChangeBy + "&changeSt=" + changeSt + "&changeEnd=" + changeEnd + "&content=" + isContent + "&OutputType=JSON&Token=" + SessionConfig.Token;
+                var _param = "tableName=" + HttpUtility.UrlEncode(table) + "&periodSt=" + HttpUtility.UrlEncode(periodSt) + "&periodEnd=" + HttpUtility.UrlEncode(periodEnd) + "&empStart=" + HttpUtility.UrlEncode(empStart) + "&empEnd=" + HttpUtility.UrlEncode(empEnd) + "&createBy=" + HttpUtility.UrlEncode(CreateBy) + "&createSt=" + HttpUtility.UrlEncode(createSt) + "&createEnd=" + HttpUtility.UrlEncode(createEnd) + "&changeBy=" + HttpUtility.UrlEncode(ChangeBy) + "&changeSt=" + HttpUtility.UrlEncode(changeSt) + "&changeEnd=" + HttpUtility.UrlEncode(changeEnd) + "&content=" + isContent + "&OutputType=JSON&Token=" + SessionConfig.Token;
 
                 result = SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + API, METHOD_NAME, _param);
             }
@@ -1066,7 +1069,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             myFile.CopyTo(filePath2);
 
             ExcelExport exp = new ExcelExport();
-            exp.ExportDataTable(DT, ConfigurationSettings.AppSettings["UploadFolder"] + FileName + ".xls");
+            exp.ExportDataTable(DT, ConfigurationSettings.AppSettings["UploadFolder"] + Path.GetFileName(FileName) + ".xls");
+            System.IO.File.Delete(filePath2);
 
             var json1 = new { data = result.data, success = result.success };
             return Json(json1, JsonRequestBehavior.DenyGet);
@@ -1075,7 +1079,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
         public FilePathResult DownloadFileExcel(string filename)
         {
             string FileName = filename;
-            return File(ConfigurationSettings.AppSettings["UploadFolder"] + FileName + ".xls", "application/xls", FileName + ".xls");
+            return File(ConfigurationSettings.AppSettings["UploadFolder"] + Path.GetFileName(FileName) + ".xls", "application/xls", FileName + ".xls");
         }
 
         public JsonResult DecryptData(string dt)
@@ -1197,22 +1201,24 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     try
                     {
-                        file.SaveAs(folderPath + file.FileName);
-                        ZipFile.ExtractToDirectory(folderPath + file.FileName, FolderPath);
-                        System.IO.File.Delete(folderPath + file.FileName);
+                        file.SaveAs(folderPath + Path.GetFileName(file.FileName));
+                        ZipFile.ExtractToDirectory(folderPath + Path.GetFileName(file.FileName), FolderPath);
+                        System.IO.File.Delete(folderPath + Path.GetFileName(file.FileName));
 
 
                         //INITIALIZE UPLOAD
                         var API = "Element.asmx";
                         var METHOD_NAME = "UploadMassPicture";
-                        var _param = "ExtractFolder=" + FolderPath + "&isUploadEmpPicture=" + isUploadEmpPicture + "&Token=" + token + "&forceAction=" + force + "&simulate=" + simulate + "&OutputType=JSON";
+                        var _param = "ExtractFolder=" + FolderPath + "&isUploadEmpPicture=" + HttpUtility.UrlEncode(isUploadEmpPicture) + "&Token=" + token + "&forceAction=" + force + "&simulate=" + simulate + "&OutputType=JSON";
 
                         json = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + API, METHOD_NAME, _param));
 
 
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        if (System.IO.File.Exists(folderPath + Path.GetFileName(file.FileName))) System.IO.File.Delete(folderPath + Path.GetFileName(file.FileName));
+                        json = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, ex.Message) });
                     }
                 }
                 else
@@ -1250,7 +1256,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             var API = "ORM.asmx";
             var METHOD_NAME = "ExportORMMDType";
-            var _param = "tableName=" + table + "&periodSt=" + periodSt + "&periodEnd=" + periodEnd + "&empStart=" + empStart + "&empEnd=" + empEnd + "&createBy=" + CreateBy + "&createSt=" + createSt + "&createEnd=" + createEnd + "&changeBy=" + ChangeBy + "&changeSt=" + changeSt + "&changeEnd=" + changeEnd + "&content=" + isContent + "&OutputType=JSON&Token=" + SessionConfig.Token;
+            var _param = "tableName=" + HttpUtility.UrlEncode(table) + "&periodSt=" + HttpUtility.UrlEncode(periodSt) + "&periodEnd=" + HttpUtility.UrlEncode(periodEnd) + "&empStart=" + HttpUtility.UrlEncode(empStart) + "&empEnd=" + HttpUtility.UrlEncode(empEnd) + "&createBy=" + HttpUtility.UrlEncode(CreateBy) + "&createSt=" + HttpUtility.UrlEncode(createSt) + "&createEnd=" + HttpUtility.UrlEncode(createEnd) + "&changeBy=" + HttpUtility.UrlEncode(ChangeBy) + "&changeSt=" + HttpUtility.UrlEncode(changeSt) + "&changeEnd=" + HttpUtility.UrlEncode(changeEnd) + "&content=" + isContent + "&OutputType=JSON&Token=" + SessionConfig.Token;
 
             result = SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + API, METHOD_NAME, _param);
 
@@ -1269,7 +1275,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             myFile.CopyTo(filePath2);
 
             ExcelExport exp = new ExcelExport();
-            exp.ExportDataTable(DT, ConfigurationManager.AppSettings["UploadFolder"] + FileName + ".xls");
+            exp.ExportDataTable(DT, ConfigurationManager.AppSettings["UploadFolder"] + Path.GetFileName(FileName) + ".xls");
+            System.IO.File.Delete(filePath2);
 
             var json1 = new { data = result.data, success = result.success };
             return Json(json1, JsonRequestBehavior.DenyGet);
@@ -1483,7 +1490,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
         public FilePathResult DownloadFileExcelNew(string Path, string Tablename)
         {
             string FileName = Tablename;
-            return File(Path, "application/xls", FileName + ".xls");
+            return File(ConfigurationSettings.AppSettings["UploadFolder"] + System.IO.Path.GetFileName(Path), "application/xls", FileName + ".xls");
         }
 
 
@@ -1493,7 +1500,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             bool force = (form["ForceSaveData"] == "1") ? true : false;
             string TableName = form["Table"];
             string excute = form["UploadExecute"];
-            bool simulate = (excute == "01") ? true : false;
+            bool simulate = (excute == "0") ? true : false;
 
             string[] AllowedFileExtensions = new string[] { "xls", "xlsx" };
             HttpPostedFileBase file = Request.Files["File"];
@@ -1508,7 +1515,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             if (null != file)
             {
                 string ext = System.IO.Path.GetExtension(file.FileName);
-                if (AllowedFileExtensions.Contains(ext.TrimStart(new char[] { '.' })))
+                if (AllowedFileExtensions.Contains(ext.ToLower().TrimStart(new char[] { '.' })))
                 {
                     //generate the filename
                     string guid = System.Guid.NewGuid().ToString();
@@ -1534,7 +1541,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                         {
                             var API = "Element.asmx";
                             var METHOD_NAME = "UploadInitPayCumm";
-                            var _param = "tableName=" + TableName + "&tmpFilePath=" + filePath + "&Token=" + token + "&forceAction=" + force + "&simulate=" + simulate + "&OutputType=JSON";
+                            var _param = "tableName=" + HttpUtility.UrlEncode(TableName) + "&tmpFilePath=" + filePath + "&Token=" + token + "&forceAction=" + force + "&simulate=" + simulate + "&OutputType=JSON";
 
                             json = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + API, METHOD_NAME, _param));
 
@@ -1543,8 +1550,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        if (System.IO.File.Exists(filePath)) System.IO.File.Delete(filePath);
+                        json = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, ex.Message) });
                     }
                 }
             }

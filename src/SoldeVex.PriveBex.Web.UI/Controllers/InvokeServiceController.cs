@@ -65,7 +65,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var fileExtension = Path.GetExtension(file.FileName);
 
-                if (allowedExtensions.Contains(fileExtension.TrimStart('.')))
+                if (allowedExtensions.Contains(fileExtension.ToLower().TrimStart('.')))
                 {
                     string newFileName = Guid.NewGuid().ToString();
 
@@ -92,7 +92,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                             string serviceName = "Element.asmx";
                             string methodName = "UploadMasterData";
 
-                            string sb = "tableName=" + tableName +
+                            string sb = "tableName=" + HttpUtility.UrlEncode(tableName) +
                                     "&tmpFilePath=" + filePath +
                                     "&Token=" + Token +
                                     "&forceAction=" + forceAction +
@@ -113,7 +113,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     catch (Exception ex)
                     {
-
+                        if (System.IO.File.Exists(filePath)) System.IO.File.Delete(filePath);
+                        jr = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, ex.Message) });
                     }
                 }
             }
@@ -137,7 +138,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var fileExtension = Path.GetExtension(file.FileName);
 
-                if (allowedExtensions.Contains(fileExtension.TrimStart('.')))
+                if (allowedExtensions.Contains(fileExtension.ToLower().TrimStart('.')))
                 {
                     string newFileName = Guid.NewGuid().ToString();
 
@@ -172,6 +173,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     catch (Exception ex)
                     {
+                        if (System.IO.File.Exists(filePath)) System.IO.File.Delete(filePath);
                         mr.success = false;
                         mr.message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, ex.Message);
                     }
@@ -198,7 +200,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var fileExtension = Path.GetExtension(file.FileName);
 
-                if (allowedExtensions.Contains(fileExtension.TrimStart('.')))
+                if (allowedExtensions.Contains(fileExtension.ToLower().TrimStart('.')))
                 {
                     string newFileName = Guid.NewGuid().ToString();
 
@@ -243,7 +245,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     catch (Exception ex)
                     {
-
+                        if (System.IO.File.Exists(filePath)) System.IO.File.Delete(filePath);
+                        jr = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, ex.Message) });
                     }
                 }
             }
@@ -268,7 +271,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var fileExtension = Path.GetExtension(file.FileName);
 
-                if (allowedExtensions.Contains(fileExtension.TrimStart('.')))
+                if (allowedExtensions.Contains(fileExtension.ToLower().TrimStart('.')))
                 {
                     string newFileName = Guid.NewGuid().ToString();
 
@@ -295,7 +298,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                             string serviceName = "ORM.asmx";
                             string methodName = "UploadORMMasterData";
 
-                            string sb = "tableName=" + tableName + "&Module=" + module +
+                            string sb = "tableName=" + HttpUtility.UrlEncode(tableName) + "&Module=" + HttpUtility.UrlEncode(module) +
                                     "&tmpFilePath=" + filePath +
                                     "&Token=" + Token +
                                     "&forceAction=" + forceAction +
@@ -314,7 +317,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     catch (Exception ex)
                     {
-
+                        if (System.IO.File.Exists(filePath)) System.IO.File.Delete(filePath);
+                        jr = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, ex.Message) });
                     }
                 }
             }
@@ -339,7 +343,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var fileExtension = Path.GetExtension(file.FileName);
 
-                if (allowedExtensions.Contains(fileExtension.TrimStart('.')))
+                if (allowedExtensions.Contains(fileExtension.ToLower().TrimStart('.')))
                 {
                     string newFileName = Guid.NewGuid().ToString();
 
@@ -366,7 +370,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                             string serviceName = "ORM.asmx";
                             string methodName = "UploadORMMDType";
 
-                            string sb = "tableName=" + tableName + "&Module=" + module +
+                            string sb = "tableName=" + HttpUtility.UrlEncode(tableName) + "&Module=" + HttpUtility.UrlEncode(module) +
                                     "&tmpFilePath=" + filePath +
                                     "&Token=" + Token +
                                     "&forceAction=" + forceAction +
@@ -385,7 +389,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     catch (Exception ex)
                     {
-
+                        if (System.IO.File.Exists(filePath)) System.IO.File.Delete(filePath);
+                        jr = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, ex.Message) });
                     }
                 }
             }

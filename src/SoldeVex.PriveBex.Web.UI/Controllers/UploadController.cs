@@ -9,6 +9,7 @@ using System.Linq.Expressions;
 using System.Web.Caching;
 using System.Web.Hosting;
 using iTextSharp.text;
+using SoldeVex.PriveBex.Core.Application;
 using SoldeVex.PriveBex.Core.Application.Message;
 using SoldeVex.PriveBex.Core.ExportImportExcel;
 using Microsoft.Reporting.WebForms;
@@ -59,7 +60,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             if (file != null)
             {
                 var fileExtension = Path.GetExtension(file.FileName);
-                if (uploadedExtensions.Contains(fileExtension.TrimStart('.')))
+                if (uploadedExtensions.Contains(fileExtension.ToLower().TrimStart('.')))
                 {
                     var defFileName = Guid.NewGuid().ToString();
                     var tmpFilePath =
@@ -83,8 +84,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                             //api
                             string fileNameApi = "Upload.asmx";
                             string method = "UploadBalance";
-                            string p_params = "tableName=" + Table + "&tmpFilePath=" + tmpFilePath + "&Token=" + token + "&forceAction=" + isForceSave
-                                + "&simulate=" + isSimulate + "&OutputType=JSON&CompanyID=" + CompanyID + "&FiscalYearRun=" + FiscalyearRun + "&FiscalPeriodRun=" + FiscalPeriodRun + "&IsClearFirst=" + IsClearFirst;
+                            string p_params = "tableName=" + HttpUtility.UrlEncode(Table) + "&tmpFilePath=" + tmpFilePath + "&Token=" + token + "&forceAction=" + isForceSave
+                                + "&simulate=" + isSimulate + "&OutputType=JSON&CompanyID=" + HttpUtility.UrlEncode(CompanyID) + "&FiscalYearRun=" + HttpUtility.UrlEncode(FiscalyearRun) + "&FiscalPeriodRun=" + HttpUtility.UrlEncode(FiscalPeriodRun) + "&IsClearFirst=" + HttpUtility.UrlEncode(IsClearFirst);
                             jsonResult = Json(SOAHelper.InvokeWebService(
                               ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileNameApi
                               , method, p_params));
@@ -96,6 +97,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     catch (Exception e)
                     {
+                        if (System.IO.File.Exists(tmpFilePath)) System.IO.File.Delete(tmpFilePath);
+                        jsonResult = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, e.Message) });
                     }
                 }
             }
@@ -121,7 +124,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             if (file != null)
             {
                 var fileExtension = Path.GetExtension(file.FileName);
-                if (uploadedExtensions.Contains(fileExtension.TrimStart('.')))
+                if (uploadedExtensions.Contains(fileExtension.ToLower().TrimStart('.')))
                 {
                     var defFileName = Guid.NewGuid().ToString();
                     var tmpFilePath =
@@ -145,8 +148,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                             //api
                             string fileNameApi = "Upload.asmx";
                             string method = "UploadJurnal";
-                            string p_params = "tableName=" + Table + "&tmpFilePath=" + tmpFilePath + "&Token=" + token + "&forceAction=" + isForceSave
-                                + "&simulate=" + isSimulate + "&OutputType=JSON&CompanyID=" + CompanyID + "&FiscalYearRun=" + FiscalyearRun + "&FiscalPeriodRun=" + FiscalPeriodRun;
+                            string p_params = "tableName=" + HttpUtility.UrlEncode(Table) + "&tmpFilePath=" + tmpFilePath + "&Token=" + token + "&forceAction=" + isForceSave
+                                + "&simulate=" + isSimulate + "&OutputType=JSON&CompanyID=" + HttpUtility.UrlEncode(CompanyID) + "&FiscalYearRun=" + HttpUtility.UrlEncode(FiscalyearRun) + "&FiscalPeriodRun=" + HttpUtility.UrlEncode(FiscalPeriodRun);
                             jsonResult = Json(SOAHelper.InvokeWebService(
                               ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileNameApi
                               , method, p_params));
@@ -158,6 +161,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     catch (Exception e)
                     {
+                        if (System.IO.File.Exists(tmpFilePath)) System.IO.File.Delete(tmpFilePath);
+                        jsonResult = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, e.Message) });
                     }
                 }
             }
@@ -172,7 +177,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             var Table = form["Table"];
 
             var uploadExecute = form["UploadExecute"];
-            var isSimulate = uploadExecute == "01";
+            var isSimulate = uploadExecute == "0";
 
             var uploadedExtensions = new[] { "xls", "xlsx" };
             HttpPostedFileBase file = Request.Files["File"];
@@ -186,7 +191,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             if (file != null)
             {
                 var fileExtension = Path.GetExtension(file.FileName);
-                if (uploadedExtensions.Contains(fileExtension.TrimStart('.')))
+                if (uploadedExtensions.Contains(fileExtension.ToLower().TrimStart('.')))
                 {
                     //save temporary physical file
                     var defFileName = Guid.NewGuid().ToString();
@@ -213,7 +218,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                             //api
                             string fileNameApi = "Upload.asmx";
                             string method = "UploadInitPayCumm";
-                            string p_params = "tableName=" + Table + "&tmpFilePath=" + tmpFilePath + "&Token=" + token + "&forceAction=" + isForceSave
+                            string p_params = "tableName=" + HttpUtility.UrlEncode(Table) + "&tmpFilePath=" + tmpFilePath + "&Token=" + token + "&forceAction=" + isForceSave
                                 + "&simulate=" + isSimulate + "&OutputType=JSON";
                             jsonResult = Json(SOAHelper.InvokeWebService(
                               ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileNameApi
@@ -226,6 +231,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     catch (Exception e)
                     {
+                        if (System.IO.File.Exists(tmpFilePath)) System.IO.File.Delete(tmpFilePath);
+                        jsonResult = Json(new SolreraResult { success = false, message = GetMessage.GetMessageWithParam("000005", SessionConfig.LangId, e.Message) });
                     }
                 }
             }
