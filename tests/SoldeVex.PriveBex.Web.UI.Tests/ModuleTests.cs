@@ -53,10 +53,15 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var devt = new Site().Controller<DevtController>();
 
             var saved = devt.SaveClaimMedical(new FormCollection { { "header", "[{\"ClaimID\":\"" + id + "\"}]" }, { "detail", "[{\"ClaimID\":\"" + id + "\",\"Amount\":\"75\"}]" }, { "action", "0" } });
-            var claim = new Site().Controller<MedicalController>().CalculateClaim(new FormCollection { { "param", "[{\"Amount\":75,\"Qty\":2},{\"Amount\":30}]" }, { "EmployeeID", "E9" }, { "TreatmentType", "OUT" }, { "FamilyCategory", "SELF" }, { "StartDate", "20240101" }, { "EndDate", "20241231" } });
+            var medical = new Site().Controller<MedicalController>();
+            var status = medical.MassUpdateClaimStatus(new FormCollection { { "ClaimStatus", "PAID & CLOSED" }, { "data", "[{\"ClaimID\":\"" + id + "\"}]" } });
+            var unsent = medical.MassUpdateClaimStatus(new FormCollection { { "ClaimStatus", "PAID" } });
+            var claim = medical.CalculateClaim(new FormCollection { { "param", "[{\"Amount\":75,\"Qty\":2},{\"Amount\":30}]" }, { "EmployeeID", "E9" }, { "TreatmentType", "OUT" }, { "FamilyCategory", "SELF" }, { "StartDate", "20240101" }, { "EndDate", "20241231" } });
             var deleted = devt.DeleteClaim(new FormCollection { { "header", "[{\"ClaimID\":\"" + id + "\"}]" } });
 
             Assert.Equal("2 row(s) saved in Claim", BrowserJson.Text(saved));
+            Assert.Equal(new[] { "PAID & CLOSED", "PAID & CLOSED" }, BrowserJson.Rows(status).Select(r => r["ClaimStatus"]));
+            Assert.False((bool)BrowserJson.Read(unsent)["success"]);
             Assert.Equal("E9", BrowserJson.Read(claim)["data"]["EmployeeID"]);
             Assert.Equal(180, BrowserJson.Read(claim)["data"]["TotalClaim"]);
             Assert.Equal("2 row(s) deleted from Claim", BrowserJson.Text(deleted));
@@ -85,7 +90,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
         [Fact]
         public void PayrollControlIsCreatedUpdatedThenFound()
         {
-            var area = NewId();
+            var area = NewId() + " R&D";
             var py = new Site().Controller<PYController>();
 
             py.CreatePayrollControl(new FormCollection { { "param", "[{\"PayrollArea\":\"" + area + "\",\"Period\":\"202401\"}]" } });
@@ -93,6 +98,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
             var found = py.GetPayrollControl(new FormCollection { { "param", "{\"PayrollArea\":\"" + area + "\"}" } });
 
             Assert.Equal("LOCKED", BrowserJson.Rows(found).Single()["Status"]);
+            Assert.False((bool)BrowserJson.Read(py.RunningPayrollExecution(new FormCollection()))["success"]);
         }
 
         [Fact]
@@ -111,9 +117,12 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
         {
             var emp = NewId();
 
-            var answer = new Site().Controller<PerformanceController>().getListTableRef(new FormCollection { { "AppType", "ANNUAL" }, { "EmpID", emp } });
+            var performance = new Site().Controller<PerformanceController>();
+            var answer = performance.getListTableRef(new FormCollection { { "AppType", "ANNUAL" }, { "EmpID", emp } });
+            var unsaved = performance.testController(new FormCollection { { "header", "[{\"EmpID\":\"" + emp + "\"}]" } });
 
             Assert.Equal(new Dictionary<string, object> { { "_appraisal_type", "ANNUAL" }, { "_empid", emp } }, BrowserJson.Rows(answer).Single());
+            Assert.False((bool)BrowserJson.Read(unsaved)["success"]);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Web.Mvc;
 using SoldeVex.PriveBex.Common;
+using SoldeVex.PriveBex.Core.Application.Message;
 using System.Configuration;
 
 namespace SoldeVex.PriveBex.Web.UI.Controllers
@@ -17,15 +18,15 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 string token = this.SessionConfig.Token;
                 string url_Service = "Budget.asmx"; 
                 string serviceAction = "MPPHeadCount";
-                string parameters = "&now=" + form["now"].ToString()
-                                + "&ObjectClass=" + form["ObjectClass"].ToString()
-                                + "&ObjectID=" + form["ObjectID"].ToString()
+                string parameters = "&now=" + HttpUtility.UrlEncode(form["now"].ToString())
+                                + "&ObjectClass=" + HttpUtility.UrlEncode(form["ObjectClass"].ToString())
+                                + "&ObjectID=" + HttpUtility.UrlEncode(form["ObjectID"].ToString())
                                     + "&OutputType=JSON";
                 data = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + url_Service, serviceAction, parameters));
             }
             catch (Exception ex)
             {
-
+                data = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
 
             return data;
@@ -40,15 +41,15 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 string token = this.SessionConfig.Token;
                 string url_Service = "Budget.asmx";
                 string serviceAction = "MPPVacant";
-                string parameters = "&now=" + form["now"].ToString()
-                                + "&ObjectClass=" + form["ObjectClass"].ToString()
-                                + "&ObjectID=" + form["ObjectID"].ToString()
+                string parameters = "&now=" + HttpUtility.UrlEncode(form["now"].ToString())
+                                + "&ObjectClass=" + HttpUtility.UrlEncode(form["ObjectClass"].ToString())
+                                + "&ObjectID=" + HttpUtility.UrlEncode(form["ObjectID"].ToString())
                                     + "&OutputType=JSON";
                 data = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + url_Service, serviceAction, parameters));
             }
             catch (Exception ex)
             {
-
+                data = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
 
             return data;

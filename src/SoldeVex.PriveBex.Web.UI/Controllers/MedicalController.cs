@@ -4,6 +4,7 @@ using System.Web.Mvc;
 using SoldeVex.PriveBex.Web.UI.Models;
 using System.Configuration;
 using SoldeVex.PriveBex.Common;
+using SoldeVex.PriveBex.Core.Application.Message;
 
 namespace SoldeVex.PriveBex.Web.UI.Controllers
 {
@@ -16,11 +17,11 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             try {
                 string serviceName = "Medical.asmx";
                 string methodName = "GetPlafon";
-                string sb = "Param=" + form["param"].ToString() + "&OutputType=JSON";
+                string sb = "Param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&OutputType=JSON";
 
                 jr = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + serviceName, methodName, sb));
             }
-            catch (Exception ex) { ex.ToString(); }
+            catch (Exception ex) { jr = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } }); }
             return jr;
         }
 
@@ -32,16 +33,16 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 string serviceName = "Medical.asmx";
                 string methodName = "CalculateClaim";
-                string sb = "Param=" + form["param"].ToString() +
-                "&EmployeeID=" + form["EmployeeID"].ToString() +
-                "&TreatmentType=" + form["TreatmentType"].ToString() +
-                "&FamilyCategory=" + form["FamilyCategory"].ToString() +
-                "&StartDate=" + form["StartDate"].ToString() +
-                "&EndDate=" + form["EndDate"].ToString() +
+                string sb = "Param=" + HttpUtility.UrlEncode(form["param"].ToString()) +
+                "&EmployeeID=" + HttpUtility.UrlEncode(form["EmployeeID"].ToString()) +
+                "&TreatmentType=" + HttpUtility.UrlEncode(form["TreatmentType"].ToString()) +
+                "&FamilyCategory=" + HttpUtility.UrlEncode(form["FamilyCategory"].ToString()) +
+                "&StartDate=" + HttpUtility.UrlEncode(form["StartDate"].ToString()) +
+                "&EndDate=" + HttpUtility.UrlEncode(form["EndDate"].ToString()) +
                 "&OutputType=JSON";
                 jr = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + serviceName, methodName, sb));
             }
-            catch (Exception ex) { ex.ToString(); }
+            catch (Exception ex) { jr = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } }); }
             return jr;
         }
 
@@ -53,17 +54,17 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 string serviceName = "Medical.asmx";
                 string methodName = "CekCostTypeFrequency";
-                string sb = "EmployeeID=" + form["EmployeeID"].ToString() +
-                    "&StartDate=" + form["StartDate"].ToString() +
-                    "&MedicalFamily=" + form["MedicalFamily"].ToString() +
-                    "&TreatmentType=" + form["TreatmentType"].ToString() +
-                    "&DataCostType=" + form["DataCostType"].ToString() +
-                    "&LangID=" + form["LangID"].ToString() +
-                    "&Action=" + form["Action"].ToString() +
+                string sb = "EmployeeID=" + HttpUtility.UrlEncode(form["EmployeeID"].ToString()) +
+                    "&StartDate=" + HttpUtility.UrlEncode(form["StartDate"].ToString()) +
+                    "&MedicalFamily=" + HttpUtility.UrlEncode(form["MedicalFamily"].ToString()) +
+                    "&TreatmentType=" + HttpUtility.UrlEncode(form["TreatmentType"].ToString()) +
+                    "&DataCostType=" + HttpUtility.UrlEncode(form["DataCostType"].ToString()) +
+                    "&LangID=" + HttpUtility.UrlEncode(form["LangID"].ToString()) +
+                    "&Action=" + HttpUtility.UrlEncode(form["Action"].ToString()) +
                     "&OutputType=JSON";
                 jr = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + serviceName, methodName, sb));
             }
-            catch (Exception ex) { ex.ToString(); }
+            catch (Exception ex) { jr = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } }); }
             return jr;
         }
 
@@ -75,14 +76,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 string serviceName = "Medical.asmx";
                 string methodName = "MassUpdateClaimStatus";
-                string sb = "ClaimStatus=" + form["ClaimStatus"].ToString() +
-                "&data="+form["data"].ToString()+
+                string sb = "ClaimStatus=" + HttpUtility.UrlEncode(form["ClaimStatus"].ToString()) +
+                "&data="+HttpUtility.UrlEncode(form["data"].ToString())+
                 "&Token=" + SessionConfig.Token+
                 "&OutputType=JSON";
 
                 jr = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + serviceName, methodName, sb));
             }
-            catch (Exception ex) { ex.ToString(); }
+            catch (Exception ex) { jr = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } }); }
             return jr;
         }
     }

@@ -21,7 +21,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             string Token = SessionConfig.Token;
             string sFunctionApi = "ORM.asmx";
             string sMethodApi = "downloadChart";
-            string sParamApi = "StartDate=" + form["StartDate"] + "&EndDate=" + form["EndDate"] + "&ObjectID=" + form["ObjectID"] + "&Template=" + form["Template"] + "&param_layer=" + form["param_layer"] + "&Staff=" + form["Staff"] + "&Token=" + Token + "&OutputType=JSON";
+            string sParamApi = "StartDate=" + HttpUtility.UrlEncode(form["StartDate"]) + "&EndDate=" + HttpUtility.UrlEncode(form["EndDate"]) + "&ObjectID=" + HttpUtility.UrlEncode(form["ObjectID"]) + "&Template=" + HttpUtility.UrlEncode(form["Template"]) + "&param_layer=" + HttpUtility.UrlEncode(form["param_layer"]) + "&Staff=" + HttpUtility.UrlEncode(form["Staff"]) + "&Token=" + Token + "&OutputType=JSON";
             JsonResult res = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + sFunctionApi, sMethodApi, sParamApi));
             string myjsonstring = JsonConvert.SerializeObject(res.Data);
             SolreraResult mr = JsonConvert.DeserializeObject<SolreraResult>(myjsonstring);
@@ -36,7 +36,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             string Token = SessionConfig.Token;
             string sFunctionApi = "ORM.asmx";
             string sMethodApi = "GenerateItemChart";
-            string sParamApi = "StartDate=" + form["StartDate"] + "&EndDate=" + form["EndDate"] + "&ObjectID=" + form["ObjectID"] + "&Template=" + form["Template"] + "&Token=" + Token + "&OutputType=JSON";
+            string sParamApi = "StartDate=" + HttpUtility.UrlEncode(form["StartDate"]) + "&EndDate=" + HttpUtility.UrlEncode(form["EndDate"]) + "&ObjectID=" + HttpUtility.UrlEncode(form["ObjectID"]) + "&Template=" + HttpUtility.UrlEncode(form["Template"]) + "&Token=" + Token + "&OutputType=JSON";
 
             JsonResult res = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + sFunctionApi, sMethodApi, sParamApi));
             string myjsonstring = JsonConvert.SerializeObject(res.Data);
@@ -57,7 +57,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             string sFunctionApi = "ORM.asmx";
             string sMethodApi = "GenerateItemChart";
-            string sParamApi = "StartDate=" + form["StartDate"] + "&EndDate=" + form["EndDate"] + "&ObjectID=" + form["ObjectID"] + "&Template=" + form["Template"] + "&Token=" + Token + "&param_layer=" + layer + "&Staff=" + Staff + "&OutputType=JSON";
+            string sParamApi = "StartDate=" + HttpUtility.UrlEncode(form["StartDate"]) + "&EndDate=" + HttpUtility.UrlEncode(form["EndDate"]) + "&ObjectID=" + HttpUtility.UrlEncode(form["ObjectID"]) + "&Template=" + HttpUtility.UrlEncode(form["Template"]) + "&Token=" + Token + "&param_layer=" + HttpUtility.UrlEncode(layer) + "&Staff=" + HttpUtility.UrlEncode(Staff) + "&OutputType=JSON";
 
             JsonResult res = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + sFunctionApi, sMethodApi, sParamApi));
             string myjsonstring = JsonConvert.SerializeObject(res.Data);

@@ -3,6 +3,7 @@ using SoldeVex.PriveBex.Core.Application.Message;
 using SoldeVex.PriveBex.Web.Util;
 using System;
 using System.Configuration;
+using System.Web;
 using System.Linq;
 using System.Web.Mvc;
 
@@ -29,11 +30,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "PayrollExecution";
-                var param = "param=" + form["param"].ToString() + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -46,11 +48,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "GetPayrollControl";
-                var param = "param=" + form["param"].ToString() + "&OutputType=JSON";
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -65,11 +68,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "CreatePayrollControl";
-                var param = "param=" + form["param"].ToString() + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -84,11 +88,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "UpdatePayrollControl";
-                var param = "param=" + form["param"].ToString() + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -103,11 +108,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "DeletePayrollControl";
-                var param = "param=" + form["param"].ToString() + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -122,11 +128,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "GetDeletePayrollList";
-                var param = "param=" + form["param"].ToString() + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -141,11 +148,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "DeletePayrollList";
-                var param = "param=" + form["param"].ToString() + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Web;
 using System.Web.Mvc;
 
 using SoldeVex.PriveBex.Common;
@@ -22,11 +23,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "Performance.asmx";
                 var method = "getAllField";
-                var param = "_param=" + form["_param"].ToString() + "&OutputType=JSON";
+                var param = "_param=" + HttpUtility.UrlEncode(form["_param"].ToString()) + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -41,11 +43,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "Performance.asmx";
                 var method = "savePerformance";
-                var param = "header=" + form["header"].ToString() + "&PA0048=" + form["PA0048"].ToString() + "&PA0049=" + form["PA0049"].ToString() + "&PA0049A=" + form["PA0049A"].ToString() + "&PA0051=" + form["PA0051"].ToString() + "&Token=" + Token + "&OutputType=JSON";
+                var param = "header=" + HttpUtility.UrlEncode(form["header"].ToString()) + "&PA0048=" + HttpUtility.UrlEncode(form["PA0048"].ToString()) + "&PA0049=" + HttpUtility.UrlEncode(form["PA0049"].ToString()) + "&PA0049A=" + HttpUtility.UrlEncode(form["PA0049A"].ToString()) + "&PA0051=" + HttpUtility.UrlEncode(form["PA0051"].ToString()) + "&Token=" + Token + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -58,11 +61,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "Performance.asmx";
                 var method = "getListTableRef";
-                var param = "_appraisal_type=" + form["AppType"].ToString() + "&_empid=" + form["EmpID"].ToString() + "&OutputType=JSON";
+                var param = "_appraisal_type=" + HttpUtility.UrlEncode(form["AppType"].ToString()) + "&_empid=" + HttpUtility.UrlEncode(form["EmpID"].ToString()) + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -75,11 +79,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "Performance.asmx";
                 var method = "deletePerformanceData";
-                var param = "EmpID=" + form["EmpID"].ToString() + "&Seq=" + form["Seq"].ToString() + "&AppType=" + form["AppType"].ToString() + "&StDate=" + form["StDate"].ToString() + "&EnDate=" + form["EnDate"].ToString() + "&OutputType=JSON";
+                var param = "EmpID=" + HttpUtility.UrlEncode(form["EmpID"].ToString()) + "&Seq=" + HttpUtility.UrlEncode(form["Seq"].ToString()) + "&AppType=" + HttpUtility.UrlEncode(form["AppType"].ToString()) + "&StDate=" + HttpUtility.UrlEncode(form["StDate"].ToString()) + "&EnDate=" + HttpUtility.UrlEncode(form["EnDate"].ToString()) + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -94,11 +99,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "Performance.asmx";
                 var method = "getKPI";
-                var param = "empID=" + form["EmpID"].ToString() + "&HeaderSeq=" + form["Seq"].ToString() + "&appType=" + form["AppType"].ToString() + "&_Token=" + Token + "&OutputType=JSON";
+                var param = "empID=" + HttpUtility.UrlEncode(form["EmpID"].ToString()) + "&HeaderSeq=" + HttpUtility.UrlEncode(form["Seq"].ToString()) + "&appType=" + HttpUtility.UrlEncode(form["AppType"].ToString()) + "&_Token=" + Token + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -113,11 +119,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "Performance.asmx";
                 var method = "getSubKPI";
-                var param = "empID=" + form["EmpID"].ToString() + "&HeaderSeq=" + form["Seq"].ToString() + "&appType=" + form["AppType"].ToString() + "&KPIID=" + form["KPIID"].ToString() + "&KPISeq=" + form["KPISeq"].ToString() + "&_Token=" + Token + "&OutputType=JSON";
+                var param = "empID=" + HttpUtility.UrlEncode(form["EmpID"].ToString()) + "&HeaderSeq=" + HttpUtility.UrlEncode(form["Seq"].ToString()) + "&appType=" + HttpUtility.UrlEncode(form["AppType"].ToString()) + "&KPIID=" + HttpUtility.UrlEncode(form["KPIID"].ToString()) + "&KPISeq=" + HttpUtility.UrlEncode(form["KPISeq"].ToString()) + "&_Token=" + Token + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }

@@ -28,13 +28,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 //api
                 string fileName = "TM.asmx";
                 string method = "GetDateWorkDays";
-                string p_params = "emp_id=" + form["emp_id"].ToString() + "&keyDateStart=" + form["keyDateStart"].ToString() + "&keyDateEnd=" + form["keyDateEnd"].ToString() + "&OutputType=JSON";
+                string p_params = "emp_id=" + HttpUtility.UrlEncode(form["emp_id"].ToString()) + "&keyDateStart=" + HttpUtility.UrlEncode(form["keyDateStart"].ToString()) + "&keyDateEnd=" + HttpUtility.UrlEncode(form["keyDateEnd"].ToString()) + "&OutputType=JSON";
                 json = Json(SOAHelper.InvokeWebService(
                   ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
                   , method, p_params));
             }
             catch (Exception ex)
             {
+                json = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return json;
         }
@@ -45,7 +46,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             string fileName = "TM.asmx";
             string method = "GetPersonalWS";
-            string p_params = "EmpID=" + employeeID.ToString() + "&Year=" + year.ToString();
+            string p_params = "EmpID=" + HttpUtility.UrlEncode(employeeID.ToString()) + "&Year=" + HttpUtility.UrlEncode(year.ToString());
             SolreraResult result = SOAHelper.InvokeWebService(
             ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
             , method, p_params);
@@ -65,14 +66,15 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 string token = SessionConfig.Token;
                 string fileName = "TM.asmx";
                 string method = "GeneratePersonalWS";
-                string p_params = "&EmpStart=" + form["EmployeeIDFrom"].ToString() + "&EmpEnd=" + form["EmployeeIDTo"].ToString()
-                    + "&year=" + form["Year"].ToString() + "&token=" + token + "&menuid=" + form["menuid"].ToString() + "&OutputType=JSON";
+                string p_params = "&EmpStart=" + HttpUtility.UrlEncode(form["EmployeeIDFrom"].ToString()) + "&EmpEnd=" + HttpUtility.UrlEncode(form["EmployeeIDTo"].ToString())
+                    + "&year=" + HttpUtility.UrlEncode(form["Year"].ToString()) + "&token=" + token + "&menuid=" + HttpUtility.UrlEncode(form["menuid"].ToString()) + "&OutputType=JSON";
                 json = Json(SOAHelper.InvokeWebService(
                   ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
                   , method, p_params));
             }
             catch (Exception ex)
             {
+                json = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return json;
         }
@@ -85,14 +87,15 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 string token = SessionConfig.Token;
                 string fileName = "TM.asmx";
                 string method = "GeneratePersonalWSPeriod";
-                string p_params = "&EmpStart=" + form["EmployeeIDFrom"].ToString() + "&EmpEnd=" + form["EmployeeIDTo"].ToString()
-                    + "&StartDate=" + form["StartDate"].ToString() + "&EndDate=" + form["EndDate"].ToString() + "&token=" + token + "&menuid=" + form["menuid"].ToString() + "&OutputType=JSON";
+                string p_params = "&EmpStart=" + HttpUtility.UrlEncode(form["EmployeeIDFrom"].ToString()) + "&EmpEnd=" + HttpUtility.UrlEncode(form["EmployeeIDTo"].ToString())
+                    + "&StartDate=" + HttpUtility.UrlEncode(form["StartDate"].ToString()) + "&EndDate=" + HttpUtility.UrlEncode(form["EndDate"].ToString()) + "&token=" + token + "&menuid=" + HttpUtility.UrlEncode(form["menuid"].ToString()) + "&OutputType=JSON";
                 json = Json(SOAHelper.InvokeWebService(
                   ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
                   , method, p_params));
             }
             catch (Exception ex)
             {
+                json = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return json;
         }
@@ -107,13 +110,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 string token = SessionConfig.Token;
                 string fileName = "TM.asmx";
                 string method = "Get_Execute_MD_To_Payroll";
-                string p_params = "param=" + form["param"].ToString() + "&Token=" + token + "&OutputType=JSON";
+                string p_params = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + token + "&OutputType=JSON";
                 json = Json(SOAHelper.InvokeWebService(
                    ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
                    , method, p_params));
             }
             catch (Exception ex)
             {
+                json = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return json;
         }
@@ -128,13 +132,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 string token = SessionConfig.Token;
                 string fileName = "TM.asmx";
                 string method = "DeleteRecordMdToPayroll";
-                string p_params = "param=" + form["param"].ToString() + "&Token=" + token + "&OutputType=JSON";
+                string p_params = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + token + "&OutputType=JSON";
                 json = Json(SOAHelper.InvokeWebService(
                    ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
                    , method, p_params));
             }
             catch (Exception ex)
             {
+                json = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return json;
         }
@@ -149,13 +154,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 string token = SessionConfig.Token;
                 string fileName = "TM.asmx";
                 string method = "UpdateMDToPayroll";
-                string p_params = "param=" + form["param"].ToString() + "&Token=" + token + "&OutputType=JSON";
+                string p_params = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + token + "&OutputType=JSON";
                 json = Json(SOAHelper.InvokeWebService(
                    ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
                    , method, p_params));
             }
             catch (Exception ex)
             {
+                json = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return json;
         }
@@ -170,13 +176,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 string token = SessionConfig.Token;
                 string fileName = "TM.asmx";
                 string method = "Get_View_MD_to_Payroll";
-                string p_params = "param=" + form["param"].ToString() + "&Token=" + token + "&OutputType=JSON";
+                string p_params = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + token + "&OutputType=JSON";
                 json = Json(SOAHelper.InvokeWebService(
                    ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
                    , method, p_params));
             }
             catch (Exception ex)
             {
+                json = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return json;
         }
@@ -191,13 +198,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 string token = SessionConfig.Token;
                 string fileName = "TM.asmx";
                 string method = "SaveToPayroll";
-                string p_params = "param=" + form["param"].ToString() + "&Token=" + token + "&OutputType=JSON";
+                string p_params = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + token + "&OutputType=JSON";
                 json = Json(SOAHelper.InvokeWebService(
                    ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
                    , method, p_params));
             }
             catch (Exception ex)
             {
+                json = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return json;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Web;
 using System.Web.Mvc;
 
 using SoldeVex.PriveBex.Common;
@@ -22,11 +23,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "Talent.asmx";
                 var method = "TalentCalculation";
-                var param = "EmpID=" + form["EmpID"].ToString() + "&Job=" + form["Job"].ToString() + "&Token=" + Token + "&MenuId=" + form["MenuId"].ToString() + "&OutputType=JSON";
+                var param = "EmpID=" + HttpUtility.UrlEncode(form["EmpID"].ToString()) + "&Job=" + HttpUtility.UrlEncode(form["Job"].ToString()) + "&Token=" + Token + "&MenuId=" + HttpUtility.UrlEncode(form["MenuId"].ToString()) + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -41,25 +43,26 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "Talent.asmx";
                 var method = "SuccesionPlanning";
-                var param = "Job=" + form["Job"].ToString() + "&CompanyID=" + form["CompanyID"].ToString()
-                    + "&EmployeeArea=" + form["EmployeeArea"].ToString() + "&EmployeeOffice=" + form["EmployeeOffice"].ToString()
-                    + "&EmployeeStatus=" + form["EmployeeStatus"].ToString() + "&EmployeeType=" + form["EmployeeType"].ToString() + "&EmployeeSubType=" + form["EmployeeSubType"].ToString()
-                    + "&PayrollGroup=" + form["PayrollGroup"].ToString()
-                    + "&PayGradeFrom=" + form["PayrollGradeStart"].ToString()
-                    + "&PayGradeTo=" + form["PayrollGradeEnd"].ToString()
-                    + "&Organization=" + form["Organization"].ToString()
-                    + "&PayType=" + form["PayrollType"].ToString()
-                    + "&PayArea=" + form["PayrollArea"].ToString()
-                    + "&PayClass=" + form["PayrollClass"].ToString()
-                    + "&JobEmployee=" + form["JobEmployee"].ToString()
-                    + "&JobLevel=" + form["JobLevel"].ToString()
-                    + "&JobFamily=" + form["JobFamily"].ToString()
-                    + "&JobFunction=" + form["JobFunction"].ToString()
-                    + "&Token=" + Token + "&MenuId=" + form["MenuId"].ToString() + "&OutputType=JSON";
+                var param = "Job=" + HttpUtility.UrlEncode(form["Job"].ToString()) + "&CompanyID=" + HttpUtility.UrlEncode(form["CompanyID"].ToString())
+                    + "&EmployeeArea=" + HttpUtility.UrlEncode(form["EmployeeArea"].ToString()) + "&EmployeeOffice=" + HttpUtility.UrlEncode(form["EmployeeOffice"].ToString())
+                    + "&EmployeeStatus=" + HttpUtility.UrlEncode(form["EmployeeStatus"].ToString()) + "&EmployeeType=" + HttpUtility.UrlEncode(form["EmployeeType"].ToString()) + "&EmployeeSubType=" + HttpUtility.UrlEncode(form["EmployeeSubType"].ToString())
+                    + "&PayrollGroup=" + HttpUtility.UrlEncode(form["PayrollGroup"].ToString())
+                    + "&PayGradeFrom=" + HttpUtility.UrlEncode(form["PayrollGradeStart"].ToString())
+                    + "&PayGradeTo=" + HttpUtility.UrlEncode(form["PayrollGradeEnd"].ToString())
+                    + "&Organization=" + HttpUtility.UrlEncode(form["Organization"].ToString())
+                    + "&PayType=" + HttpUtility.UrlEncode(form["PayrollType"].ToString())
+                    + "&PayArea=" + HttpUtility.UrlEncode(form["PayrollArea"].ToString())
+                    + "&PayClass=" + HttpUtility.UrlEncode(form["PayrollClass"].ToString())
+                    + "&JobEmployee=" + HttpUtility.UrlEncode(form["JobEmployee"].ToString())
+                    + "&JobLevel=" + HttpUtility.UrlEncode(form["JobLevel"].ToString())
+                    + "&JobFamily=" + HttpUtility.UrlEncode(form["JobFamily"].ToString())
+                    + "&JobFunction=" + HttpUtility.UrlEncode(form["JobFunction"].ToString())
+                    + "&Token=" + Token + "&MenuId=" + HttpUtility.UrlEncode(form["MenuId"].ToString()) + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }
@@ -74,11 +77,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "Talent.asmx";
                 var method = "CareerPlanning";
-                var param = "EmpID=" + form["EmpID"].ToString() + "&GradeFrom=" + form["GradeFrom"].ToString() + "&GradeTo=" + form["GradeTo"].ToString() + "&PayrollType=" + form["PayrollType"].ToString() + "&PayrollArea=" + form["PayrollArea"].ToString() + "&PayrollClass=" + form["PayrollClass"].ToString() + "&Job=" + form["Job"].ToString() + "&JobFamily=" + form["JobFamily"].ToString() + "&JobLevel=" + form["JobLevel"].ToString() + "&JobFunction=" + form["JobFunction"].ToString() + "&Token=" + Token + "&MenuId=" + form["MenuId"].ToString() + "&OutputType=JSON";
+                var param = "EmpID=" + HttpUtility.UrlEncode(form["EmpID"].ToString()) + "&GradeFrom=" + HttpUtility.UrlEncode(form["GradeFrom"].ToString()) + "&GradeTo=" + HttpUtility.UrlEncode(form["GradeTo"].ToString()) + "&PayrollType=" + HttpUtility.UrlEncode(form["PayrollType"].ToString()) + "&PayrollArea=" + HttpUtility.UrlEncode(form["PayrollArea"].ToString()) + "&PayrollClass=" + HttpUtility.UrlEncode(form["PayrollClass"].ToString()) + "&Job=" + HttpUtility.UrlEncode(form["Job"].ToString()) + "&JobFamily=" + HttpUtility.UrlEncode(form["JobFamily"].ToString()) + "&JobLevel=" + HttpUtility.UrlEncode(form["JobLevel"].ToString()) + "&JobFunction=" + HttpUtility.UrlEncode(form["JobFunction"].ToString()) + "&Token=" + Token + "&MenuId=" + HttpUtility.UrlEncode(form["MenuId"].ToString()) + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                result = base.Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return result;
         }

@@ -26,13 +26,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 //api
                 string fileName = "Travel.asmx";
                 string method = "GetCalculatedCostTravel";
-                string p_params = "CostData=" + form["CostData"].ToString() + "&Token=null&OutputType=JSON";
+                string p_params = "CostData=" + HttpUtility.UrlEncode(form["CostData"].ToString()) + "&Token=null&OutputType=JSON";
                 json = Json(SOAHelper.InvokeWebService(
                     ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + fileName
                     , method, p_params));
             }
             catch (Exception ex)
             {
+                json = Json(new SolreraResult { success = false, message = new SolreraMessage { type = MessageType.Error, text = ex.Message } });
             }
             return json;
         }
