@@ -13,7 +13,8 @@ namespace SoldeVex.PriveBex.Web.UI
             config.Routes.MapHttpRoute(
                 name: "DefaultApi",
                 routeTemplate: "api/{controller}/{action}/{id}",
-                defaults: new { id = RouteParameter.Optional }
+                defaults: new { id = RouteParameter.Optional },
+                constraints: new { action = @"[A-Za-z_]\w*" }
             );
 
             config.Routes.MapHttpRoute(

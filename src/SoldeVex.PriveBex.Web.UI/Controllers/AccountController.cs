@@ -62,11 +62,11 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             // locked user
             bool isLocked = false;
             string k = errorMessage.ToLower();
-            if (errorMessage.Contains("loc"))
+            if (k.Contains("loc"))
             {
                 isLocked = true;
             }
-            else if (errorMessage.Contains("kunci"))
+            else if (k.Contains("kunci"))
             {
                 isLocked = true;
             }
@@ -99,7 +99,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 url = Request.QueryString["returnUrl"] != "undefined" ? Request.QueryString["returnUrl"] : "";
 
                 // redirect
-                if (!string.IsNullOrWhiteSpace(url))
+                if (!string.IsNullOrWhiteSpace(url) && Url.IsLocalUrl(url))
                 {
                     return Redirect(url);
                 }

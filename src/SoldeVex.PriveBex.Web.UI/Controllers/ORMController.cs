@@ -39,10 +39,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             else { i = 1; }
 
             string nodeid = "";
-            if (form["node"].CompareTo("root") == 0) { nodeid = ""; }
+            if ("root".CompareTo(form["node"]) == 0) { nodeid = ""; }
             else { if (!string.IsNullOrEmpty(form["node"])) { nodeid = form["node"].Substring(i, 8); } }
             string nodeClass = "";
-            if (form["node"].CompareTo("root") == 0) { nodeClass = ""; }
+            if ("root".CompareTo(form["node"]) == 0) { nodeClass = ""; }
             else { if (!string.IsNullOrEmpty(form["node"])) { nodeClass = form["node"].Substring(0, i); } }
 
 
@@ -80,14 +80,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             else { i = 1; }
 
             string nodeid = "";
-            if (node.CompareTo("root") == 0) { nodeid = ""; }
+            if ("root".CompareTo(node) == 0) { nodeid = ""; }
             else { if (!string.IsNullOrEmpty(node)) { nodeid = node.Substring(i, 8); } }
             string nodeClass = "";
-            if (node.CompareTo("root") == 0) { nodeClass = ""; }
+            if ("root".CompareTo(node) == 0) { nodeClass = ""; }
             else { if (!string.IsNullOrEmpty(node)) { nodeClass = node.Substring(0, i); } }
 
 
-            if (node.CompareTo("root") == 0)
+            if ("root".CompareTo(node) == 0)
             {
                 deptTrees = BaseORM.Instance.GetRelObjectTreeAsync(nodeid, nodeClass, tree_struct_code, keyDate, SessionConfig.Token);
             }
@@ -140,10 +140,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     else { i = 1; }
 
-                    if (node.CompareTo("root") == 0) { nodeid = ""; }
+                    if ("root".CompareTo(node) == 0) { nodeid = ""; }
                     else { if (!string.IsNullOrEmpty(node)) { nodeid = node.Substring(i, 8); } }
                     string nodeClass = "";
-                    if (node.CompareTo("root") == 0) { nodeClass = ""; }
+                    if ("root".CompareTo(node) == 0) { nodeClass = ""; }
                     else { if (!string.IsNullOrEmpty(node)) { nodeClass = node.Substring(0, i); } }
                     deptTrees = BaseORM.Instance.GetRelObjectTreeAsync(nodeid, nodeClass, tree_struct_code, keyDate, SessionConfig.Token);
                 }
@@ -171,10 +171,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                         }
                         else { i = 1; }
 
-                        if (node.CompareTo("root") == 0) { nodeid = ""; }
+                        if ("root".CompareTo(node) == 0) { nodeid = ""; }
                         else { if (!string.IsNullOrEmpty(node)) { nodeid = node.Substring(i, 8); } }
                         string nodeClass = "";
-                        if (node.CompareTo("root") == 0) { nodeClass = ""; }
+                        if ("root".CompareTo(node) == 0) { nodeClass = ""; }
                         else { if (!string.IsNullOrEmpty(node)) { nodeClass = node.Substring(0, i); } }
 
 
@@ -218,10 +218,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             else { i = 1; }
 
 
-            if (node.CompareTo("root") == 0) { nodeid = ""; }
+            if ("root".CompareTo(node) == 0) { nodeid = ""; }
             else { if (!string.IsNullOrEmpty(node)) { nodeid = node.Substring(i, 8); } }
             string nodeClass = "";
-            if (node.CompareTo("root") == 0) { nodeClass = ""; }
+            if ("root".CompareTo(node) == 0) { nodeClass = ""; }
             else { if (!string.IsNullOrEmpty(node)) { nodeClass = node.Substring(0, i); } }
 
 
@@ -334,10 +334,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             else { i = 1; }
 
             string nodeid = "";
-            if (node.CompareTo("root") == 0) { nodeid = ""; }
+            if ("root".CompareTo(node) == 0) { nodeid = ""; }
             else { if (!string.IsNullOrEmpty(node)) { nodeid = node.Substring(i, 8); } }
             string nodeClass = "";
-            if (node.CompareTo("root") == 0) { nodeClass = ""; }
+            if ("root".CompareTo(node) == 0) { nodeClass = ""; }
             else { if (!string.IsNullOrEmpty(node)) { nodeClass = node.Substring(0, i); } }
 
 
@@ -403,10 +403,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 }
                 else { i = 1; }
 
-                if (node.CompareTo("root") == 0) { nodeid = ""; }
+                if ("root".CompareTo(node) == 0) { nodeid = ""; }
                 else { if (!string.IsNullOrEmpty(node)) { nodeid = node.Substring(i, 8); } }
                 string nodeClass = "";
-                if (node.CompareTo("root") == 0) { nodeClass = ""; }
+                if ("root".CompareTo(node) == 0) { nodeClass = ""; }
                 else { if (!string.IsNullOrEmpty(node)) { nodeClass = node.Substring(0, i); } }
                 deptTrees = BaseORM.Instance.GetRelObjectTreeAsyncPeriode(nodeid, nodeClass, tree_struct_code, keyDate, keyDateEnd, SessionConfig.Token);
             }
@@ -434,10 +434,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     }
                     else { i = 1; }
 
-                    if (node.CompareTo("root") == 0) { nodeid = ""; }
+                    if ("root".CompareTo(node) == 0) { nodeid = ""; }
                     else { if (!string.IsNullOrEmpty(node)) { nodeid = node.Substring(i, 8); } }
                     string nodeClass = "";
-                    if (node.CompareTo("root") == 0) { nodeClass = ""; }
+                    if ("root".CompareTo(node) == 0) { nodeClass = ""; }
                     else { if (!string.IsNullOrEmpty(node)) { nodeClass = node.Substring(0, i); } }
 
 
@@ -482,10 +482,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             else { i = 1; }
 
 
-            if (node.CompareTo("root") == 0) { nodeid = ""; }
+            if ("root".CompareTo(node) == 0) { nodeid = ""; }
             else { if (!string.IsNullOrEmpty(node)) { nodeid = node.Substring(i, 8); } }
             string nodeClass = "";
-            if (node.CompareTo("root") == 0) { nodeClass = ""; }
+            if ("root".CompareTo(node) == 0) { nodeClass = ""; }
             else { if (!string.IsNullOrEmpty(node)) { nodeClass = node.Substring(0, i); } }
 
 

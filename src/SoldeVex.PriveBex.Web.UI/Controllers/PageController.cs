@@ -27,6 +27,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             string jsDocReadyCode = string.Empty;
             string utilCode = string.Empty;
             string extAjaxCode = string.Empty;
+            string utilJsonCode = string.Empty;
             var cssName = Server.MapPath(string.Format("~/{1}/{0}.css", id, folder));
             var jsName = Server.MapPath(string.Format("~/{1}/{0}.js", id, folder));
             var _jsPluginFile = Server.MapPath(string.Format("~/{1}/{0}_plugin.js", id, folder));
@@ -63,7 +64,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             if (System.IO.File.Exists(_utilFileJson))
             {
-                extAjaxCode = System.IO.File.ReadAllText(_utilFileJson);
+                utilJsonCode = System.IO.File.ReadAllText(_utilFileJson);
             }
 
             ViewData["CssCode"] = cssData;
@@ -72,6 +73,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             ViewData["JsCodeDocReady"] = jsDocReadyCode;
             ViewData["utilCode"] = utilCode;
             ViewData["ExtAjax"] = extAjaxCode;
+            ViewData["UtilJson"] = utilJsonCode;
             return View();
         }
     }

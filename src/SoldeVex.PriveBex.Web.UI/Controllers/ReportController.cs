@@ -259,12 +259,13 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             string url = string.Format(strReportServer+"?"+ ReportServerUrlFormat + paramValues);
             
             byte[] result = new byte[] { };
+            HttpWebResponse response = null;
             try
             {
                 HttpWebRequest myReq = (HttpWebRequest)WebRequest.Create(url);
                 myReq.PreAuthenticate = true;
                 myReq.Credentials = new NetworkCredential(strUsername, strPassword);
-                HttpWebResponse response = (HttpWebResponse)myReq.GetResponse();
+                response = (HttpWebResponse)myReq.GetResponse();
 
                 Stream responseStream = response.GetResponseStream();
                 result = ReadFully(responseStream);
@@ -306,6 +307,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             catch (WebException ex)
             {
                 String errorResponse = ex.Response != null ? new StreamReader(ex.Response.GetResponseStream()).ReadToEnd() : string.Empty;
+                if (ex.Response != null) ex.Response.Close();
+                return Content(ex.Message);
+            }
+            finally
+            {
+                if (response != null) response.Close();
             }
 
             var pdf = result;

@@ -20,7 +20,7 @@ namespace SoldeVex.PriveBex.Data.Dashboard
         /// </summary>
         public static DataTable RetrieveListOfTable(string pattern)
         {
-            return Query("SELECT table_name AS \"TableName\" FROM information_schema.tables WHERE table_schema = 'public' AND LOWER(table_name) LIKE LOWER(@Pattern) ORDER BY table_name",
+            return Query("SELECT table_name AS \"TableName\" FROM information_schema.tables WHERE table_schema NOT IN ('information_schema', 'pg_catalog') AND LOWER(table_name) LIKE LOWER(@Pattern) ORDER BY table_name",
                 "Pattern", pattern);
         }
 
@@ -34,7 +34,7 @@ namespace SoldeVex.PriveBex.Data.Dashboard
             {
                 return Query(query, "LangId", langId, "TableName", tableName, "DatasetName", datasetName);
             }
-            Dictionary<string, string> columns = Query("SELECT column_name, data_type FROM information_schema.columns WHERE table_schema = 'public' AND table_name = @TableName", "TableName", tableName)
+            Dictionary<string, string> columns = Query("SELECT column_name, data_type FROM information_schema.columns WHERE table_schema NOT IN ('information_schema', 'pg_catalog') AND table_name = @TableName", "TableName", tableName)
                 .Rows.Cast<DataRow>().ToDictionary(r => r[0].ToString(), r => r[1].ToString());
             List<object> parameters = new List<object>();
             string sql = "SELECT " + (fields == null || fields.Length == 0 ? "*" : string.Join(", ", fields.Select(Quote))) + " FROM " + Quote(tableName);

@@ -20,7 +20,7 @@ namespace SoldeVex.PriveBex.Data.Dashboard
             "character_maximum_length AS \"MaxLength\", is_nullable AS \"IsNullable\", " +
             "ordinal_position AS \"OrdinalPosition\" " +
             "FROM information_schema.columns " +
-            "WHERE table_schema = 'public' AND LOWER(table_name) = LOWER(@TableName) " +
+            "WHERE table_schema NOT IN ('information_schema', 'pg_catalog') AND LOWER(table_name) = LOWER(@TableName) " +
             "ORDER BY ordinal_position";
     }
 }
