@@ -18,7 +18,7 @@ namespace SoldeVex.PriveBex.Web.UI.Tests
         {
             var bytes = Encoding.ASCII.GetBytes("xls " + Guid.NewGuid());
             var site = new Site { Session = { { "Token", "t" } } };
-            site.Files["File"] = Tuple.Create("Balance.XLS", bytes);
+            site.Files["File"] = Tuple.Create("balance.xls", bytes);
             var devt = site.Controller<DevtController>();
             var simulate = new FormCollection { { "Table", "PAYCUMM" }, { "UploadExecute", "0" } };
 
