@@ -181,7 +181,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             if (!String.IsNullOrWhiteSpace(sAction))
             {
-                action = (ActionSave)Convert.ToInt32(sAction.ToString());
+                action = (ActionSave)Convert.ToInt32(sAction);
                 result = DataBase.Instance.SaveTable(tableName, isAddDetail, data, dataDetail, action, SessionConfig.Token);
             }
             else
@@ -210,7 +210,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             if (!String.IsNullOrWhiteSpace(sAction))
             {
-                action = (ActionSave)Convert.ToInt32(sAction.ToString());
+                action = (ActionSave)Convert.ToInt32(sAction);
                 result = DataBase.Instance.SaveMaintainORM(tableName, data, false, action, SessionConfig.Token, false, false);
             }
             else
@@ -308,7 +308,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             if (!String.IsNullOrWhiteSpace(sAction))
             {
-                action = (ActionSave)Convert.ToInt32(sAction.ToString());
+                action = (ActionSave)Convert.ToInt32(sAction);
                 result = DataBase.Instance.SaveLoanMaintenance(dataHeader, dataPayment, dataRegular, dataBalance, false, false, SessionConfig.Token, action);
             }
             else
@@ -359,7 +359,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             if (!String.IsNullOrWhiteSpace(sAction))
             {
-                action = (ActionSave)Convert.ToInt32(sAction.ToString());
+                action = (ActionSave)Convert.ToInt32(sAction);
                 result = DataBase.Instance.SaveClaim(dataHeader, dataDetail, false, false, SessionConfig.Token, action);
             }
             else
@@ -410,7 +410,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             if (!String.IsNullOrWhiteSpace(sAction))
             {
-                action = (ActionSave)Convert.ToInt32(sAction.ToString());
+                action = (ActionSave)Convert.ToInt32(sAction);
                 result = DataBase.Instance.SaveMedical(dataHeader, dataDetail, false, false, SessionConfig.Token, action);
             }
             else
@@ -497,7 +497,6 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             ActionSave action = ActionSave.Save;
 
-            action = (ActionSave)Convert.ToInt32("0");
             IEnumerable<Dictionary<string, object>> data = new List<Dictionary<string, object>>();
 
 
@@ -575,7 +574,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     // get last idfile
                     if (!String.IsNullOrEmpty(_FileID) && _FileID != "0")
                     {
-                        action = (ActionSave)Convert.ToInt32("1");
+                        action = ActionSave.Update;
                         dataObj.Add("Id", _FileID);
                         dataObj.Add("FileName", _FileID + _empori);
                         headId = _FileID;
@@ -935,7 +934,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             if (!String.IsNullOrWhiteSpace(sAction))
             {
-                action = (ActionSave)Convert.ToInt32(sAction.ToString());
+                action = (ActionSave)Convert.ToInt32(sAction);
                 result = DataBase.Instance.SaveDbContent(tableName, isAddDetail, data, dataDetail, action, SessionConfig.Token);
             }
             else
@@ -1122,8 +1121,8 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 isAddDetail = true;
             }
 
-            ActionSave createAction = (ActionSave)Convert.ToInt32("0");
-            ActionSave editAction = (ActionSave)Convert.ToInt32("1");
+            ActionSave createAction = ActionSave.Save;
+            ActionSave editAction = ActionSave.Update;
                         
             if (_dataAdd.Count() > 0)
             {

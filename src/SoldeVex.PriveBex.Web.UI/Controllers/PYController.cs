@@ -30,7 +30,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "PayrollExecution";
-                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
             catch (Exception ex)
@@ -68,7 +68,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "CreatePayrollControl";
-                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
             catch (Exception ex)
@@ -88,7 +88,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "UpdatePayrollControl";
-                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
             catch (Exception ex)
@@ -108,7 +108,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "DeletePayrollControl";
-                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
             catch (Exception ex)
@@ -128,7 +128,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "GetDeletePayrollList";
-                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
             catch (Exception ex)
@@ -148,7 +148,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             {
                 var svc = "PY.asmx";
                 var method = "DeletePayrollList";
-                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON".ToString();
+                var param = "param=" + HttpUtility.UrlEncode(form["param"].ToString()) + "&Token=" + Token + "&OutputType=JSON";
                 result = base.Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + svc, method, param));
             }
             catch (Exception ex)

@@ -34,10 +34,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
             var fieldNames = new List<string>();
 
-            var reportid = (string.IsNullOrEmpty(form["ReportID"])) ? "" : form["ReportID"] as string;
+            var reportid = (string.IsNullOrEmpty(form["ReportID"])) ? "" : form["ReportID"];
           
-            var report_param_parent = (string.IsNullOrEmpty(form["report_param_parent"])) ? "" : form["report_param_parent"] as string;
-            var selection_typeid = (string.IsNullOrEmpty(form["selection"])) ? "" : form["selection"] as string;
+            var report_param_parent = (string.IsNullOrEmpty(form["report_param_parent"])) ? "" : form["report_param_parent"];
+            var selection_typeid = (string.IsNullOrEmpty(form["selection"])) ? "" : form["selection"];
 
             var criteria = "ReportID[=]" + reportid + ",IsActive[=]1";
 
