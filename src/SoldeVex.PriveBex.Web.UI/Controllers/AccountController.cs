@@ -61,12 +61,12 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             }
             // locked user
             bool isLocked = false;
-            string k = errorMessage.ToLower();
-            if (k.Contains("loc"))
+            string lowerErrorMessage = errorMessage.ToLower();
+            if (lowerErrorMessage.Contains("loc"))
             {
                 isLocked = true;
             }
-            else if (k.Contains("kunci"))
+            else if (lowerErrorMessage.Contains("kunci"))
             {
                 isLocked = true;
             }

@@ -505,10 +505,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             string _msg = string.Empty;
             string _contentType = string.Empty;
             byte[] _fileData = null;
-            string _empori = string.Empty;
+            string _fileName = string.Empty;
             string _FileID = form["FileID_"];
             string _emp = form["emp"];
-            var _isMultiFile = "true";
+            var _success = "true";
 
             var _sizeFile = "supportedSizeFile";
 
@@ -520,7 +520,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             HttpPostedFileBase file = Request.Files["File"];
             if (null != file)
             {
-                _empori = file.FileName;
+                _fileName = file.FileName;
                 _contentType = file.ContentType;
                 _fileData = new byte[file.ContentLength];
                 var intfilelen = file.InputStream.Read(_fileData, 0, _fileData.Length);
@@ -528,7 +528,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 List<Dictionary<string, object>> jsonData = new List<Dictionary<string, object>>();
                 var dataObj = new Dictionary<string, object>();
 
-                var _ext = Path.GetExtension(_empori).TrimStart('.');
+                var _ext = Path.GetExtension(_fileName).TrimStart('.');
 
                 var _supportedTypes = ConfigurationManager.AppSettings["supportedTypesFile"];
                 var _extensions = _supportedTypes.Split(',');
@@ -550,7 +550,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     else
                     {
                         _msg = "File extension not suported, please upload file extension " + _supportedTypes;
-                        _isMultiFile = "false";
+                        _success = "false";
                     }
                 };
 
@@ -560,7 +560,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 if (((_maxSizeFile * 1000000) < file.ContentLength))
                 {
                     _msg = "File must less than equal " + _maxSizeFile + " MB";
-                    _isMultiFile = "false";
+                    _success = "false";
                 }
                 else
                 {
@@ -576,10 +576,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                     {
                         action = ActionSave.Update;
                         dataObj.Add("Id", _FileID);
-                        dataObj.Add("FileName", _FileID + _empori);
+                        dataObj.Add("FileName", _FileID + _fileName);
                         headId = _FileID;
 
-                        _empori = headId + _empori;
+                        _fileName = headId + _fileName;
                     }
                     else
                     {
@@ -606,14 +606,14 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                         headId = head.ToString();
                         if (!String.IsNullOrEmpty(_emp))
                         {
-                            _empori = _emp + headId + file.FileName;
+                            _fileName = _emp + headId + file.FileName;
                         }
                         else
                         {
-                            _empori = headId + file.FileName;
+                            _fileName = headId + file.FileName;
                         }
 
-                        dataObj.Add("FileName", _empori);
+                        dataObj.Add("FileName", _fileName);
 
                     };
                     jsonData.Add(dataObj);
@@ -621,7 +621,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 }
             }
 
-            return Content(string.Format("{{ \"success\" : \"{4}\", \"FileName\" : \"{0}\", \"msg\" : \"{1}\", \"content_type\" : \"{2}\", \"ID\" : \"{3}\" }}", HttpUtility.JavaScriptStringEncode(_empori), HttpUtility.JavaScriptStringEncode(_msg), HttpUtility.JavaScriptStringEncode(_contentType), HttpUtility.JavaScriptStringEncode(headId), _isMultiFile));
+            return Content(string.Format("{{ \"success\" : \"{4}\", \"FileName\" : \"{0}\", \"msg\" : \"{1}\", \"content_type\" : \"{2}\", \"ID\" : \"{3}\" }}", HttpUtility.JavaScriptStringEncode(_fileName), HttpUtility.JavaScriptStringEncode(_msg), HttpUtility.JavaScriptStringEncode(_contentType), HttpUtility.JavaScriptStringEncode(headId), _success));
         }
 
         //without saving, get file data from server
@@ -1303,13 +1303,13 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 structureList = ServiceDictionary.Instance.DeserializeDictionary(JSONHelper.objectToJson(result.data));
 
                 StringBuilder lineCell = new StringBuilder();
-                int cctFiled = 0;
+                int fieldIndex = 0;
                 foreach (Dictionary<string, object> strData in structureList)
                 {
                     lineCell.AppendFormat("{0};", strData["ScreenCaption"].ToString());
 
-                    dictField.Add(cctFiled, strData["FieldName"].ToString());
-                    cctFiled = cctFiled + 1;
+                    dictField.Add(fieldIndex, strData["FieldName"].ToString());
+                    fieldIndex = fieldIndex + 1;
                 }
 
                 if (TableName.ToLower() == "pdspycsvsptdata")
@@ -1405,13 +1405,13 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 structureList = ServiceDictionary.Instance.DeserializeDictionary(JSONHelper.objectToJson(result.data));
 
                 StringBuilder lineCell = new StringBuilder();
-                int cctFiled = 0;
+                int fieldIndex = 0;
                 foreach (Dictionary<string, object> strData in structureList)
                 {
                     lineCell.AppendFormat("{0};", strData["ScreenCaption"].ToString());
 
-                    dictField.Add(cctFiled, strData["FieldName"].ToString());
-                    cctFiled = cctFiled + 1;
+                    dictField.Add(fieldIndex, strData["FieldName"].ToString());
+                    fieldIndex = fieldIndex + 1;
                 }
 
                 if (TableName.ToLower() == "pdspycsvsptdata")

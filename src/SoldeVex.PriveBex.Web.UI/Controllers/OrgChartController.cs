@@ -25,10 +25,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             JsonResult res = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + sFunctionApi, sMethodApi, sParamApi));
             string myjsonstring = JsonConvert.SerializeObject(res.Data);
             SolreraResult mr = JsonConvert.DeserializeObject<SolreraResult>(myjsonstring);
-            var ChartDate = mr.data;
+            var ChartData = mr.data;
             var javaScriptSerializerForDataExport = new JavaScriptSerializer();
             javaScriptSerializerForDataExport.MaxJsonLength = int.MaxValue;
-            return new ContentResult { Content = javaScriptSerializerForDataExport.Serialize(ChartDate), ContentType = "application/json" };
+            return new ContentResult { Content = javaScriptSerializerForDataExport.Serialize(ChartData), ContentType = "application/json" };
         }
 
         public ActionResult getItemOrgChartJS(FormCollection form)
@@ -41,10 +41,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             JsonResult res = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + sFunctionApi, sMethodApi, sParamApi));
             string myjsonstring = JsonConvert.SerializeObject(res.Data);
             SolreraResult mr = JsonConvert.DeserializeObject<SolreraResult>(myjsonstring);
-            var ChartDate = mr.data;
+            var ChartData = mr.data;
             var javaScriptSerializerForDataExport = new JavaScriptSerializer();
             javaScriptSerializerForDataExport.MaxJsonLength = int.MaxValue;
-            return new ContentResult { Content = javaScriptSerializerForDataExport.Serialize(ChartDate), ContentType = "application/json" };
+            return new ContentResult { Content = javaScriptSerializerForDataExport.Serialize(ChartData), ContentType = "application/json" };
         }
 
         public String getItemOrgChart(FormCollection form)
@@ -62,10 +62,10 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             JsonResult res = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + sFunctionApi, sMethodApi, sParamApi));
             string myjsonstring = JsonConvert.SerializeObject(res.Data);
             SolreraResult mr = JsonConvert.DeserializeObject<SolreraResult>(myjsonstring);
-            var ChartDate = mr.data;
+            var ChartData = mr.data;
             var javaScriptSerializerForDataExport = new JavaScriptSerializer();
             javaScriptSerializerForDataExport.MaxJsonLength = int.MaxValue;
-            string aa = ChartDate.ToString();
+            string aa = ChartData.ToString();
             return aa;
         }
 
