@@ -35,9 +35,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
         // API
         public JsonResult Api(string apiController, string methodName, string parameter)
         {
-            JsonResult result = new JsonResult();
-            result = Json(SOAHelper.ApiControllerService( ConfigurationManager.AppSettings["WebServiceApiUrl"] + "/" + apiController, methodName, parameter));
-            return result;
+            return Json(SOAHelper.ApiControllerService( ConfigurationManager.AppSettings["WebServiceApiUrl"] + "/" + apiController, methodName, parameter));
         }
     }
 }

@@ -663,8 +663,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
         public string GetClientID()
         {
-            var ClientId = WebDataConfig.Instance.ClientID;
-            return ClientId;
+            return WebDataConfig.Instance.ClientID;
         }
 
         public string GetLangID()
@@ -769,9 +768,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 result.message.type = MessageType.Error;
                 result.message.text = ex.Message;
             }
-            JsonResult json = this.Json(result, JsonRequestBehavior.AllowGet);
-
-            return json;
+            return this.Json(result, JsonRequestBehavior.AllowGet);
         }
 
         /// <summary>
@@ -836,9 +833,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 result.message.type = MessageType.Error;
                 result.message.text = ex.Message;
             }
-            JsonResult json = this.Json(result, JsonRequestBehavior.AllowGet);
-
-            return json;
+            return this.Json(result, JsonRequestBehavior.AllowGet);
         }
 
         /// <summary>
@@ -903,9 +898,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 result.message.type = MessageType.Error;
                 result.message.text = ex.Message;
             }
-            JsonResult json = this.Json(result, JsonRequestBehavior.AllowGet);
-
-            return json;
+            return this.Json(result, JsonRequestBehavior.AllowGet);
         }
 
 
@@ -1077,8 +1070,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
         public FilePathResult DownloadFileExcel(string filename)
         {
-            string FileName = filename;
-            return File(ConfigurationSettings.AppSettings["UploadFolder"] + Path.GetFileName(FileName) + ".xls", "application/xls", FileName + ".xls");
+            return File(ConfigurationSettings.AppSettings["UploadFolder"] + Path.GetFileName(filename) + ".xls", "application/xls", filename + ".xls");
         }
 
         public JsonResult DecryptData(string dt)
@@ -1488,8 +1480,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
 
         public FilePathResult DownloadFileExcelNew(string Path, string Tablename)
         {
-            string FileName = Tablename;
-            return File(ConfigurationSettings.AppSettings["UploadFolder"] + System.IO.Path.GetFileName(Path), "application/xls", FileName + ".xls");
+            return File(ConfigurationSettings.AppSettings["UploadFolder"] + System.IO.Path.GetFileName(Path), "application/xls", Tablename + ".xls");
         }
 
 

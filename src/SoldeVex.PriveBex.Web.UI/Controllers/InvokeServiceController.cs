@@ -41,12 +41,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
         [HttpPost]
         public JsonResult Invoke(string serviceName, string methodName, string parameter)
         {
-            JsonResult jr = new JsonResult();
-
-            jr = Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + serviceName, methodName, parameter));
-
-            return jr;
-            
+            return Json(SOAHelper.InvokeWebService(ConfigurationManager.AppSettings["WebServiceApiUrl2"] + "/" + serviceName, methodName, parameter));
         }
 
         public JsonResult UploadMasterData(FormCollection form)

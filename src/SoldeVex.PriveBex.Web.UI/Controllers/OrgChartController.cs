@@ -63,10 +63,7 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             string myjsonstring = JsonConvert.SerializeObject(res.Data);
             SolreraResult mr = JsonConvert.DeserializeObject<SolreraResult>(myjsonstring);
             var ChartData = mr.data;
-            var javaScriptSerializerForDataExport = new JavaScriptSerializer();
-            javaScriptSerializerForDataExport.MaxJsonLength = int.MaxValue;
-            string aa = ChartData.ToString();
-            return aa;
+            return ChartData.ToString();
         }
 
         public ActionResult ViewOrgChart(string StartDate, string EndDate, string ObjectID, string Template, string param_layer, string Staff)

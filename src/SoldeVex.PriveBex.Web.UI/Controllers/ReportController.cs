@@ -315,15 +315,13 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
                 if (response != null) response.Close();
             }
 
-            var pdf = result;
-
             HttpContextBase objHttpContextBase = this.ControllerContext.HttpContext;
             objHttpContextBase.Response.Clear();
             objHttpContextBase.Response.AddHeader("content-disposition", "attachment;filename=" + reportPath + empid + ".pdf");
             objHttpContextBase.Response.Charset = "";
             objHttpContextBase.Response.Cache.SetCacheability(HttpCacheability.NoCache);
              
-            return File(pdf, "application/octet-stream");
+            return File(result, "application/octet-stream");
         }
     }
 }
