@@ -102,7 +102,6 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
         public ActionResult SetParamELearningMateri(FormCollection form)
         {
             SolreraResult mr = new SolreraResult();
-            SessionConfig sc = new SessionConfig(Session);
 
             string token = SessionConfig.Token;
 
@@ -116,7 +115,6 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
         public ActionResult SetParamELearningExam(FormCollection form)
         {
             SolreraResult mr = new SolreraResult();
-            SessionConfig sc = new SessionConfig(Session);
 
             string token = SessionConfig.Token;
 

@@ -36,7 +36,6 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
             ViewBag.Dasboard = Dasboard.ToString();
 
             string welcomeMsg = string.Empty;
-            SessionConfig sc = new SessionConfig(Session);
             string UserName = SessionConfig.UserName;
             string LangID = SessionConfig.LangId;
 

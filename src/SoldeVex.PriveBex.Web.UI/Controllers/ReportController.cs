@@ -28,7 +28,6 @@ namespace SoldeVex.PriveBex.Web.UI.Controllers
         [HttpPost]
         public ActionResult SetParamReport(FormCollection form)
         {
-            var theSession = new SessionConfig(Session);
             var solreraResult = new SolreraResult();
             var Token = SessionConfig.Token;
 
